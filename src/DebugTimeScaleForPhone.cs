@@ -1,0 +1,11 @@
+using UnityEngine;
+
+using Random = UnityEngine.Random;
+
+/// <summary>
+/// Empty component placeholder for phone time-scale debugging.
+/// </summary>
+public class DebugTimeScaleForPhone : MonoBehaviour
+{
+
+}

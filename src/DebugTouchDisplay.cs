@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DebugTouchDisplay : MonoBehaviour {
+    void Start()
+    {
+        Destroy(this);
+    }
+}

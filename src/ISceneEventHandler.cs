@@ -1,0 +1,8 @@
+using UnityEngine.EventSystems;
+
+public interface ISceneEventHandler : IEventSystemHandler
+{
+    void SceneStart();
+
+    void SceneEnd();
+}

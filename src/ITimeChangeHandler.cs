@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface ITimeChangeHandler : IEventSystemHandler
+{
+    void TimeChange(MainSystem.TimeZone zone);
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+using MotionRecord;
+using Random = UnityEngine.Random;
+
+
+/// <summary>
+/// Empty component placeholder.
+/// </summary>
+public class KMotionViewer : MonoBehaviour
+{
+
+}

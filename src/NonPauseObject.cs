@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// ポーズ中も動かしたいオブジェクトに付け足す
+/// </summary>
+public class NonPauseObject : MonoBehaviour {
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Save
+{
+	[System.Serializable]
+	public class SystemAllowance : SaveUtil.SaveDataBase
+	{
+		public SystemAllowance()
+		{}
+	}//class SystemAllowance
+} //namespace Save

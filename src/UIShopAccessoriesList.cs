@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// No behaviour yet; Start and Update are empty.
+/// </summary>
+public class UIShopAccessoriesList : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+class bo  {
+
+
+
+
+}
