@@ -1,4 +1,3 @@
-using SaveData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -610,6 +609,14 @@ public partial class AdvEventController : MonoBehaviour
             // choices.
             _ProgressIndex = GetIndexFromGroupID(_CurrentData.BranchTargetID);
         };
+    }
+
+    /// <summary>
+    /// 分岐先（選択肢の行）に順に行き着いたときは、そのまま次の行へ
+    /// </summary>
+    private void SetBranchTarget()
+    {
+        _CheckCommand = () => true;
     }
 
     private void SetJunction()

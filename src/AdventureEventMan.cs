@@ -3,7 +3,6 @@ using System.IO;
 using UnityEngine;
 using System.Linq;
 using System;
-using DorleTix.FileUtility;
 
 public class AdventureEventMan : Singleton<AdventureEventMan>
 {

@@ -948,7 +948,7 @@ public class AdventureMan : InitSingleton<AdventureMan>
             if (TableDataTemp[i].GetTopicID != string.Empty)
             {
                 //キープ状態の話題なら候補
-                if (Singleton<TopicMan>.Ins.GetTopicState(TableDataTemp[i].GetTopicID) == TopicMan.TopicState.Keep)
+                if (Singleton<TopicMan>.Ins.GetTopicState(TableDataTemp[i].GetTopicID) == TopicMan.TopicState.NotGet)
                 {
                     isTopicKeep = true;
                 }

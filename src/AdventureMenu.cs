@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AOISAKIHARUTO_ADVENTUREMAP_DATA;
-using SceneVariable;
 using AB;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using CommonDefine;
 
 /// <summary>
 /// Runs the shared back, log, message and home corner buttons: their actions, sounds, visibility,

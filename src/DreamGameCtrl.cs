@@ -277,7 +277,7 @@ public class DreamGameCtrl : UIMonoBehaviour
 					// 会話処理
 					HisReaction( DreamTextMan.SheetType.Good );
 					// 効果音再生
-					SoundMan.RequestSE( SoundDefine.SEList.SE_WAVE_196 );	// 密着成功
+					SoundMan.RequestSE( SoundDefine.SEList.UI_MINIGAME_TOUCHGOOD );	// 密着成功
 
 					_touchGauge.SubGauge();
 					UpdateClearGauge( true );
@@ -289,7 +289,7 @@ public class DreamGameCtrl : UIMonoBehaviour
 					// 会話処理
 					HisReaction( DreamTextMan.SheetType.Normal );
 					// サウンド再生
-					SoundMan.RequestSE( SoundDefine.SEList.SE_WAVE_197 );	// 密着失敗
+					SoundMan.RequestSE( SoundDefine.SEList.UI_MINIGAME_TOUCHNORMAL );	// 密着失敗
 
 					_touchGauge.SubGauge();
 					UpdateClearGauge( false );
@@ -301,7 +301,7 @@ public class DreamGameCtrl : UIMonoBehaviour
 					// 会話処理
 					HisReaction( DreamTextMan.SheetType.Bad );
 					// サウンド再生
-					SoundMan.RequestSE( SoundDefine.SEList.SE_WAVE_198 );	// タッチ音（胴体部分）
+					SoundMan.RequestSE( SoundDefine.SEList.UI_MINIGAME_TOUCHBAD );	// タッチ音（胴体部分）
 
 					_touchGauge.SubGauge();
 					UpdateClearGauge( false );
@@ -474,7 +474,7 @@ public class DreamGameCtrl : UIMonoBehaviour
 		_touchEffect.SetEffect( UIDreamGameTouchEffect.Type.Good, Input.mousePosition );
 		_effect.AddParticle();
 		// 効果音再生
-		SoundMan.RequestSE( SoundDefine.SEList.SE_WAVE_226 );	// ボーナス音声音
+		SoundMan.RequestSE( SoundDefine.SEList.UI_MINIGAME_BONUSTOUCH );	// ボーナス音声音
 		// 会話処理
 		if( !Singleton<SoundMan>.Ins.IsPlayVoice
 		&&	  _playerCtrl.IsStateNormal()
@@ -578,7 +578,7 @@ public class DreamGameCtrl : UIMonoBehaviour
                             () =>
                             {
                                 SoundMan.RequestSE( SoundDefine.SEList.UI_MINIGAME_START );
-                                SoundMan.RequestBGM( SoundDefine.BGMList.GIRL_POWER_UP );
+                                SoundMan.RequestBGM( SoundDefine.BGMList.BGM_MINIGAME_PLAY );
                                 _stateMachine.SetState( State.Normal );
                             } );
 			InitGame();
@@ -644,9 +644,9 @@ public class DreamGameCtrl : UIMonoBehaviour
 				_bonusGauge.SetSubValue();	// ゲージUI演出
 				_effect.SetActive( true );	// エフェクト有効化
 				// サウンド再生
-				SoundMan.RequestSE( SoundDefine.SEList.SE_WAVE_223 );
-				SoundMan.RequestBGM( SoundDefine.BGMList.GIRL_POWER_UP_GOOD );
-				SoundMan.RequestBGM( SoundDefine.BGMList.GIRL_BONUS_3 );
+				SoundMan.RequestSE( SoundDefine.SEList.UI_MINIGAME_STARTBONUS );
+				SoundMan.RequestBGM( SoundDefine.BGMList.BGM_MINIGAME_STOP );
+				SoundMan.RequestBGM( SoundDefine.BGMList.BGM_MINIGAME_FEVER_PLAY );
 			}
 			// ボーナスゲージ減少開始判定
 			if( _isBonusUpdate ) {
@@ -662,8 +662,8 @@ public class DreamGameCtrl : UIMonoBehaviour
 			// ボーナスアニメ終了の演出と処理
 			_playerCtrl.EndBonusModeProc();
 			_effect.SetActive( false );
-			SoundMan.RequestBGM( SoundDefine.BGMList.OUT_BONUS_WORK );
-			SoundMan.RequestBGM( SoundDefine.BGMList.GIRL_POWER_UP );
+			SoundMan.RequestBGM( SoundDefine.BGMList.BGM_MINIGAME_FEVER_STOP );
+			SoundMan.RequestBGM( SoundDefine.BGMList.BGM_MINIGAME_PLAY );
 		};
 		_stateMachine.Add( State.Bonus, begin, update, end );
 	}
@@ -698,8 +698,8 @@ public class DreamGameCtrl : UIMonoBehaviour
 			// Clearing the corner button keeps the pause dialog from opening on the result screen.
 			Singleton<CornerButton>.Ins.SetAction( null, null, null, null );
 			// 終了音
-			SoundMan.RequestSE( SoundDefine.SEList.UI_MINIGAME_RESULT );
-			SoundMan.RequestBGM( SoundDefine.BGMList.GIRL_POWER_UP_GOOD );
+			SoundMan.RequestSE( SoundDefine.SEList.UI_MINIGAME_TIMEUP_STOP );
+			SoundMan.RequestBGM( SoundDefine.BGMList.BGM_MINIGAME_STOP );
 
 			_timer.Pause( true );
 			// A dialog still open, such as the pause dialog, is closed so it cannot act on a
@@ -742,10 +742,10 @@ public class DreamGameCtrl : UIMonoBehaviour
 				() => {
 					IsPauseEnd = true;
 					if( pre == State.Normal ) {
-						SoundMan.RequestBGM( SoundDefine.BGMList.GIRL_POWER_UP_GOOD );
+						SoundMan.RequestBGM( SoundDefine.BGMList.BGM_MINIGAME_STOP );
 					}
 					else if( pre == State.Bonus ) {
-						SoundMan.RequestBGM( SoundDefine.BGMList.OUT_BONUS_WORK );
+						SoundMan.RequestBGM( SoundDefine.BGMList.BGM_MINIGAME_FEVER_STOP );
 					}
 				},
 				null,
@@ -770,7 +770,7 @@ public class DreamGameCtrl : UIMonoBehaviour
 			// A round closed from Pause never passes through Result, so teardown has to run here
 			// instead.
 			if( next == State.None ) {
-				SoundMan.RequestSE( SoundDefine.SEList.UI_MINIGAME_RESULT );
+				SoundMan.RequestSE( SoundDefine.SEList.UI_MINIGAME_TIMEUP_STOP );
 				UninitGame();
 			}
 		};

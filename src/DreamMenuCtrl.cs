@@ -180,7 +180,7 @@ public class DreamMenuCtrl : UIMonoBehaviour
         {
             _menuAccessory.Open();
             _menuAccessory.SetAcceAction(
-                action: () =>
+                start: () =>
                 {
                     if (FadeManager.IsFade)
                         return;
@@ -193,7 +193,7 @@ public class DreamMenuCtrl : UIMonoBehaviour
                     // Marks the menu as finished once an accessory is confirmed.
                     IsMenuEnd = true;
                 },
-                shopAction: (string acceID) =>
+                shop: (string acceID) =>
                 {
                     // Stored for the Shop state's enter step, which looks up the shop data by this
                     // ID.

@@ -171,7 +171,7 @@ public class DreamTutorialCtrl : UIMonoBehaviour
         // The room BGM is requested before the dream BGM.
         SoundMan.RequestBGM((int)MainSystem.Ins.GetMyRoomBGM(true));
 
-        SoundMan.RequestBGM((int)SoundMan.SoundData_BGM.BGM_ID.BGM_026_DREAM);
+        SoundMan.RequestBGM((int)SoundDefine.BGMList.BGM_MINIGAME_PLAY);
         // The tutorial always uses the last entry in AcceDataList, so the list must not be empty.
         DreamMan.Ins.NowAcceData = DreamMan.Ins.AcceDataList[DreamMan.Ins.AcceDataList.Count - 1];
         DreamMan.Ins.IsTutorial = true;
@@ -183,7 +183,7 @@ public class DreamTutorialCtrl : UIMonoBehaviour
 	{
 		this._stateMachine.SetState(State.None);
 
-        SoundMan.RequestBGM((int)SoundMan.SoundData_BGM.BGM_ID.BGM_033_HAY);
+        SoundMan.RequestBGM((int)SoundDefine.BGMList.BGM_MINIGAME_STOP);
         SoundMan.SoundData_BGM backData = SoundMan.Ins.GetBGMCommand((int)MainSystem.Ins.GetMyRoomBGM(false));
         // The room BGM is only requested again if it is not already playing.
         if (!SoundMan.Ins.PlayingBGMs.Contains(backData.name))
@@ -241,7 +241,7 @@ public class DreamTutorialCtrl : UIMonoBehaviour
     private void TouchGood()
     {
         _touchEffect.SetEffect(UIDreamGameTouchEffect.Type.Good, Input.mousePosition);
-        SoundMan.RequestSE((int) SoundMan.SoundData_SE.SE_196_DREAMTOUCH_GOOD_PRC);
+        SoundMan.RequestSE((int) SoundDefine.SEList.UI_MINIGAME_TOUCHGOOD);
         _clearGauge.AddValue(10f);
 
         // Index 0, 1 and 2 of LoadGameText hold the good, normal and bad reaction texts, in that
@@ -264,7 +264,7 @@ public class DreamTutorialCtrl : UIMonoBehaviour
     private void TouchNormal()
     {
         _touchEffect.SetEffect(UIDreamGameTouchEffect.Type.Normal, Input.mousePosition);
-        SoundMan.RequestSE((int) SoundMan.SoundData_SE.SE_197_DREAMTOUCH_NORMAL_PRC);
+        SoundMan.RequestSE((int) SoundDefine.SEList.UI_MINIGAME_TOUCHNORMAL);
         TouchAction(DreamTextMan.Ins.LoadGameText[1]);
         _playerCtrl.ChangeStateReaction(false, false);
     }
@@ -273,7 +273,7 @@ public class DreamTutorialCtrl : UIMonoBehaviour
     private void TouchBad()
     {
         _touchEffect.SetEffect(UIDreamGameTouchEffect.Type.Bad, Input.mousePosition);
-        SoundMan.RequestSE((int) SoundMan.SoundData_SE.SE_198_DREAMTOUCH_BAD_PRC);
+        SoundMan.RequestSE((int) SoundDefine.SEList.UI_MINIGAME_TOUCHBAD);
         _playerCtrl.ChangeStateReaction(false, false);
 
         // A bad tap only lowers the clear gauge once the touch gauge is already empty; TouchAction
@@ -351,7 +351,7 @@ public class DreamTutorialCtrl : UIMonoBehaviour
         _effect.SetActive(false);
         // BGM id 64 is requested before the dream BGM, in that order, when bonus mode ends.
         SoundMan.RequestBGM(64);
-        SoundMan.RequestBGM((int) SoundMan.SoundData_BGM.BGM_ID.BGM_026_DREAM);
+        SoundMan.RequestBGM((int) SoundDefine.BGMList.BGM_MINIGAME_PLAY);
     }
 
 
@@ -360,7 +360,7 @@ public class DreamTutorialCtrl : UIMonoBehaviour
         _clearGauge.AddValue(DreamMan.Ins.TableDataList[0].BonusClearAmount);
         _touchEffect.SetEffect(UIDreamGameTouchEffect.Type.Good, Input.mousePosition);
         _effect.AddParticle();
-        SoundMan.RequestSE((int) SoundMan.SoundData_SE.SE_226_DREAM_NADENADE);
+        SoundMan.RequestSE((int) SoundDefine.SEList.UI_MINIGAME_BONUSTOUCH);
 
         if (!SoundMan.Ins.IsPlayVoice && _playerCtrl.IsStateNormal() && _timerVoiceInt > DreamMan.Ins.BONUS_INTERVAL)
         {
@@ -619,7 +619,7 @@ public class DreamTutorialCtrl : UIMonoBehaviour
 					this._bonusGauge.gameObject.SetActive(false);
 					this._effect.SetActive(false);
 
-					SoundMan.RequestBGM((int) SoundMan.SoundData_BGM.BGM_ID.BGM_033_HAY);
+					SoundMan.RequestBGM((int) SoundDefine.BGMList.BGM_MINIGAME_STOP);
 				},
 				null,
 				() => {
@@ -659,9 +659,9 @@ public class DreamTutorialCtrl : UIMonoBehaviour
 			// Step 16 is the bonus phase and step 17 is the clear; every other step is a scripted
 			// tap on the joint in the current table row.
 			case State.Action016:
-				SoundMan.RequestSE((int) SoundMan.SoundData_SE.SE_223_BONUS_OPEN_PRC);
-				SoundMan.RequestBGM((int) SoundMan.SoundData_BGM.BGM_ID.BGM_033_HAY);
-				SoundMan.RequestBGM((int) SoundMan.SoundData_BGM.BGM_ID.BGM_119_DREAMHYPER);
+				SoundMan.RequestSE((int) SoundDefine.SEList.UI_MINIGAME_STARTBONUS);
+				SoundMan.RequestBGM((int) SoundDefine.BGMList.BGM_MINIGAME_STOP);
+				SoundMan.RequestBGM((int) SoundDefine.BGMList.BGM_MINIGAME_FEVER_PLAY);
 				break;
 			case State.Action017:
 				SetTouchMarker(false);

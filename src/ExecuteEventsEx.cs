@@ -9,7 +9,7 @@ public static class ExecuteEventsEx
     /// <summary>
     /// 子オブジェクト以下全てのオブジェクトにイベントを送信する
     /// </summary>
-    public static void ExecuteChildrens<T>(GameObject root, BaseEventData eventData, ExecuteEvents.EventFunction<T> callbackFunction)
+    public static void ExecuteChildrens<T>(this GameObject root, BaseEventData eventData, ExecuteEvents.EventFunction<T> callbackFunction)
         where T : IEventSystemHandler
     {
         if (root == null) return;

@@ -1,5 +1,6 @@
 using System.Linq;
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -289,7 +290,7 @@ public class GallerySystem : BaseSystem
             ItemMan.ItemGalleryData galleryData = ToGalleryData(data.ID);
             // NORMAL items use the dia_1402 dialog; every other gallery type uses the loupe
             // dialog.
-            if(galleryData.GalleryType == ItemMan.ItemData.Gallery.NORMAL)
+            if(galleryData.GalleryType == ItemMan.ItemGalleryType.None)
             {
                 DialogSystem.Ins.CreateDialog(dialogResourcesPath, buttonEvents, data.IconID, new string[] { data.Name, data.Description });
                 _IsItemDialog = true;

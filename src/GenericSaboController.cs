@@ -162,7 +162,7 @@ public class GenericSaboController : UIMonoBehaviour, ITimeChangeHandler
 		
 		Action<State> enter = ( State pre ) => {
 			//サボ効果音再生
-			SoundMan.RequestSE((int)SoundDefine.SEList.UI_SABOCHAN_TAP, null);
+			SoundMan.RequestSE((int)SoundDefine.SEList.UI_SABOCHAN_BOYOYON, null);
 			
 			//アニメーションの終了タイミング取得
 			animWaitTimer.ResetTime();

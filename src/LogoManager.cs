@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using CommonDefine;
 
 /// <summary>
 /// ロゴマネージャー.
@@ -147,7 +146,7 @@ public class LogoManager : InitSingleton<LogoManager>
                     }
                     else
                     {
-                        SceneMan.Change(SceneMan.Scene.Title, isAdditive: false, InGameStartState: SysDef.InGameStartState.NONE);
+                        SceneMan.Change(SceneMan.Scene.Title, isAnimation: false, inGameStartState: SysDef.InGameStartState.NONE);
                         // Moving to the empty Init state keeps this update from requesting the
                         // scene change again on later frames.
                         _StateMachine.SetState(State.Init, IsForceInit:true);
@@ -213,7 +212,7 @@ public class LogoManager : InitSingleton<LogoManager>
             // tap.
             if (_IsEndUserPolicy == true)
             {
-                SceneMan.Change(SceneMan.Scene.Title, isAdditive: false, InGameStartState: SysDef.InGameStartState.NONE);
+                SceneMan.Change(SceneMan.Scene.Title, isAnimation: false, inGameStartState: SysDef.InGameStartState.NONE);
                 _StateMachine.SetState(State.Init, IsForceInit: true);
             }
         };

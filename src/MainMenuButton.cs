@@ -130,7 +130,7 @@ public class MainMenuButton : MonoBehaviour
             {
                 // Taps are ignored while a scene change is in progress.
                 if (Singleton<SceneMan>.Ins.IsSceneChange) return;
-                SoundMan.RequestSE((int)SoundDefine.SEList.UI_BUTTON);
+                SoundMan.RequestSE((int)SoundDefine.SEList.UI_MENUBEEP);
                 action();
             }
         );
@@ -165,7 +165,7 @@ public class MainMenuButton : MonoBehaviour
     {
         var funcState = ToMenuFuncState(_Type);
         // The menu is cast to an index into MenuFuncFlags, so the enum order must match the array.
-        if ( Singleton<MenuFuncMan>.Ins.MenuFuncFlags[(int)funcState] == MenuFuncMan.FuncState.NotAvailable )
+        if ( Singleton<MenuFuncMan>.Ins.MenuFuncFlags[(int)funcState] == MenuFuncMan.FuncState.Locked )
         {
             _State = State.Lock;
             // Clears the badge at once instead of waiting for Update.

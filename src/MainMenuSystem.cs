@@ -342,26 +342,26 @@ public class MainMenuSystem : BaseSystem
     public void UpdateButtonInfo()
     {
         MainMenuButton buttonAdv = GetButton(Menu.AdventureMap);
-        // A locked map button is left as it is. Otherwise it becomes Debug3 at night or at
-        // tutorial step 241, UnUse turns into Debug1, and any other state is kept.
+        // A locked map button is left as it is. Otherwise it becomes UnUse at night or at
+        // tutorial step 241, UnUse turns into Normal, and any other state is kept.
         if (buttonAdv._State != MainMenuButton.State.Lock)
         {
             //夜だったら離すする
             buttonAdv._State =
-                (Singleton<MainSystem>.Ins.TimeZoneNow == MainSystem.TimeZone.Night) ? MainMenuButton.State.Debug3 :
-                CheckAdvButtonTutorial() ? MainMenuButton.State.Debug3 :
-                ( buttonAdv._State == MainMenuButton.State.UnUse )? MainMenuButton.State.Debug1 : buttonAdv._State;
+                (Singleton<MainSystem>.Ins.TimeZoneNow == MainSystem.TimeZone.Night) ? MainMenuButton.State.UnUse :
+                CheckAdvButtonTutorial() ? MainMenuButton.State.UnUse :
+                ( buttonAdv._State == MainMenuButton.State.UnUse )? MainMenuButton.State.Normal : buttonAdv._State;
         }
 
         MainMenuButton buttonDream = GetButton(Menu.Dream);
-        // The dream button is always Debug1 unless it is locked.
-        buttonDream._State = (buttonDream._State != MainMenuButton.State.Lock) ? MainMenuButton.State.Debug1 : buttonDream._State;
+        // The dream button is always Normal unless it is locked.
+        buttonDream._State = (buttonDream._State != MainMenuButton.State.Lock) ? MainMenuButton.State.Normal : buttonDream._State;
 
         MainMenuButton buttonVisit = GetButton(Menu.Visitation);
         if (buttonVisit._State != MainMenuButton.State.Lock)
         {
             buttonVisit._State =
-                (Singleton<VisitTableMan>.Ins.IsCanReqestVisit() != null) ? MainMenuButton.State.Debug1 : MainMenuButton.State.Debug3;
+                (Singleton<VisitTableMan>.Ins.IsCanReqestVisit() != null) ? MainMenuButton.State.Normal : MainMenuButton.State.UnUse;
         }
     }
 

@@ -529,7 +529,7 @@ public class MainSystem : InitSingleton<MainSystem>
 
 #region 人格の実装>>>
 
-    public void AddAccum3Kan(Persona3Kan type,float add){
+    public void AddAccum3Kan(Persona3Kan type,float add = 1){
         if(type == Persona3Kan.None) {
             return;
         }
@@ -540,7 +540,7 @@ public class MainSystem : InitSingleton<MainSystem>
         SaveAccum();
     }
 
-    public void AddAccum2Kou(Persona2Kou type, float add){
+    public void AddAccum2Kou(Persona2Kou type, float add = 1){
         if(type == Persona2Kou.None) {
             return;
         }
@@ -549,7 +549,7 @@ public class MainSystem : InitSingleton<MainSystem>
         SaveAccum();
     }
 
-    public void AddAccumJung(PersonaJung type, int add){
+    public void AddAccumJung(PersonaJung type, int add = 1){
         if(type == PersonaJung.None) {
             return;
         }
@@ -566,7 +566,7 @@ public class MainSystem : InitSingleton<MainSystem>
         SaveAccum();
     }
 
-    public void AddAccum2Type(Persona2Type type, float add){
+    public void AddAccum2Type(Persona2Type type, float add = 1){
         if(type == Persona2Type.None) {
             return;
         }
@@ -574,7 +574,7 @@ public class MainSystem : InitSingleton<MainSystem>
         SaveAccum();
     }
 
-    public void AddAccumAction(PersonaAction type, float add) {
+    public void AddAccumAction(PersonaAction type, float add = 1) {
         if(type == PersonaAction.None) {
             return;
         }
@@ -585,7 +585,7 @@ public class MainSystem : InitSingleton<MainSystem>
     /// <summary>
     /// エンディングポイント追加
     /// </summary>
-    public void AddEndingPoint(EndingPoint type, float add) {
+    public void AddEndingPoint(EndingPoint type, float add = 1) {
         if(type == EndingPoint.None) {
             return;
         }

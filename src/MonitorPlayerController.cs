@@ -1447,7 +1447,7 @@ public class MonitorPlayerController : MonoBehaviour, ISceneDisableCansel
     /// </summary>
     private string GetMoveMotionPairName(int start, int goal)
     {
-        var name = Singleton<MonitoringSystem>.Ins.PlayerCharacterType == CharacterList.Type.A ? "kmp1_20" : "kmp1_20";
+        var name = Singleton<MonitoringSystem>.Ins.PlayerCharacterType == MainSystem.Character.First ? "kmp1_20" : "kmp1_20";
         // The ID is made by joining the two numbers, so it is only unambiguous while both points
         // are single digits. The current range is 0 to 4.
         name += start.ToString() + goal.ToString();
@@ -1456,7 +1456,7 @@ public class MonitorPlayerController : MonoBehaviour, ISceneDisableCansel
 
     private string GetSmartMotionByPosition (int pos)
     {
-        var name = Singleton<MonitoringSystem>.Ins.PlayerCharacterType == CharacterList.Type.A ? "kms1_910" : "kms2_910";
+        var name = Singleton<MonitoringSystem>.Ins.PlayerCharacterType == MainSystem.Character.First ? "kms1_910" : "kms2_910";
         // The position number is appended to the prefix. For example, position 2 gives "kms1_9102"
         // for type A.
         name += pos;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using AOISAKIHARUTO_MONITOR_DATA;
 using AB;
 
 /// <summary>

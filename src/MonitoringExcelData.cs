@@ -194,10 +194,10 @@ public class MonitoringExcelData : InitSingleton<MonitoringExcelData>
                 return true;
 
             // 存在しないステートの場合は例外なので、排除する
-            TopicState state = Singleton<TopicMan>.Ins.GetTopicState(TopicID);
-            // Any state other than New, including one the lookup cannot find, counts as already
+            TopicMan.TopicState state = Singleton<TopicMan>.Ins.GetTopicState(TopicID);
+            // Any state other than NotGet, including one the lookup cannot find, counts as already
             // shown.
-            if (state != TopicState.New)
+            if (state != TopicMan.TopicState.NotGet)
                 return true;
 
             return false;

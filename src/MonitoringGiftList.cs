@@ -92,7 +92,7 @@ public class MonitoringGiftList : InitSingleton<MonitoringGiftList>
 		}
 
 		//起床時間は実行しない
-		if ( zone == MainSystem.TimeZone.Time1 )
+		if ( zone == MainSystem.TimeZone.Morning )
 		{
 			return;
 		}
@@ -487,7 +487,7 @@ public class MonitoringGiftList : InitSingleton<MonitoringGiftList>
 			//テスト遷移用
 			return MonitoringBasePath + charaIdx.ToString() + sashiireListPath1;
 		}
-		if ( Singleton<MainSystem>.Ins.CharacterNoNow == (int)CharacterID.Rijou )
+		if ( Singleton<MainSystem>.Ins.CharacterNoNow == (int)MainSystem.Character.First )
 		{
 			return MonitoringBasePath + charaIdx.ToString() + sashiireListPath1;
 		}
@@ -506,7 +506,7 @@ public class MonitoringGiftList : InitSingleton<MonitoringGiftList>
 			return MonitoringBasePath + charaIdx.ToString() + tsmtableListPath1;
 
 		}
-		if ( Singleton<MainSystem>.Ins.CharacterNoNow == (int)CharacterID.Rijou )
+		if ( Singleton<MainSystem>.Ins.CharacterNoNow == (int)MainSystem.Character.First )
 		{
 			return MonitoringBasePath + charaIdx.ToString() + tsmtableListPath1;
 		}

@@ -358,7 +358,7 @@ public class MonitoringObjectList : Singleton<MonitoringObjectList>
 	private string GetObjectDataPath()
 	{
 		//チュートリアル後の味方への切り替え画面に遷移した際の参照データを切り分けます。
-		if ( Singleton<MainSystem>.Ins.CharacterNoNow == (int)CharacterID.Rijou )
+		if ( Singleton<MainSystem>.Ins.CharacterNoNow == (int)MainSystem.Character.First )
 		{
 			return "Data/04Monitoring/MonitoringObjectList1_object";    //シート上にて使用データを切り替える。
 		}
@@ -410,7 +410,7 @@ public class MonitoringObjectList : Singleton<MonitoringObjectList>
 	private string GetEtcDataPath()
 	{
 		//チュートリアル後の味方への切り替え画面に遷移した際の参照データを切り分けます。
-		if (Singleton<MainSystem>.Ins.CharacterNoNow == (int)CharacterID.Rijou)
+		if (Singleton<MainSystem>.Ins.CharacterNoNow == (int)MainSystem.Character.First)
 		{
 			return "Data/04Monitoring/MonitoringObjectList1_etc";    //シート上にて使用データを切り替える。
 		}

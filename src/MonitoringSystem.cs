@@ -1,7 +1,6 @@
 using AB;
-using MainMenu;
-using MainSystem;
-using SoundDefine;
+using static MainSystem;
+using static SoundDefine;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -9,8 +8,6 @@ using System;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using System.Linq;
-using Message;
-using MiniJSON;
 
 public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHandler, ITimeChangeHandler
 {
@@ -226,7 +223,7 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
         Singleton<CornerButton>.Ins.setButtonsLock(true);
         SceneMan.Change(SceneMan.Scene.MainMenu);
 
-        Singleton<MainSystem.MainSystem>.Ins.AddSceneHistory("MainMenu");
+        Singleton<MainSystem>.Ins.AddSceneHistory("MainMenu");
         Singleton<SABOT_OS>.Ins.ReturnMainMenu();
     }
 
@@ -370,7 +367,7 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
     /// <returns></returns>
     string GetCharactorPrefab()
     {
-        switch (Singleton<MainSystem.MainSystem>.Ins.CharacterNoNow)
+        switch (Singleton<MainSystem>.Ins.CharacterNoNow)
         {
             case 0:
                 PlayerCharacterType = Character.First;
@@ -386,36 +383,36 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
 
     string GetCurrentTimeZoneMotionTableID()
     {
-        switch (Singleton<MainSystem.MainSystem>.Ins.TimeZoneNow)
+        switch (Singleton<MainSystem>.Ins.TimeZoneNow)
         {
-            case MainSystem.MainSystem.TimeZone.Morning:
+            case MainSystem.TimeZone.Morning:
                 return CurrentEPTable.MorningTableID;
-            case MainSystem.MainSystem.TimeZone.Afternoon:
+            case MainSystem.TimeZone.Afternoon:
                 return CurrentEPTable.AfternoonTableID;
-            case MainSystem.MainSystem.TimeZone.Night:
+            case MainSystem.TimeZone.Night:
                 return CurrentEPTable.NightTableID;
-            case MainSystem.MainSystem.TimeZone.Num:
-            case MainSystem.MainSystem.TimeZone.Both:
+            case MainSystem.TimeZone.Num:
+            case MainSystem.TimeZone.Both:
             default:
-                Debug.LogError("GetCurrentTimeZoneMotionTableID MainSystem.Ins.TimeZoneNowが不正です " + Singleton<MainSystem.MainSystem>.Ins.TimeZoneNow.ToString());
+                Debug.LogError("GetCurrentTimeZoneMotionTableID MainSystem.Ins.TimeZoneNowが不正です " + Singleton<MainSystem>.Ins.TimeZoneNow.ToString());
                 return string.Empty;
         }
     }
 
     string GetCurrentTimeZoneCostumeNo()
     {
-        switch (Singleton<MainSystem.MainSystem>.Ins.TimeZoneNow)
+        switch (Singleton<MainSystem>.Ins.TimeZoneNow)
         {
-            case MainSystem.MainSystem.TimeZone.Morning:
+            case MainSystem.TimeZone.Morning:
                 return CurrentEPTable.MorningCostume;
-            case MainSystem.MainSystem.TimeZone.Afternoon:
+            case MainSystem.TimeZone.Afternoon:
                 return CurrentEPTable.AfternoonCostume;
-            case MainSystem.MainSystem.TimeZone.Night:
+            case MainSystem.TimeZone.Night:
                 return CurrentEPTable.NightCostume;
-            case MainSystem.MainSystem.TimeZone.Num:
-            case MainSystem.MainSystem.TimeZone.Both:
+            case MainSystem.TimeZone.Num:
+            case MainSystem.TimeZone.Both:
             default:
-                Debug.LogError("GetCurrentTimeZoneCostumeNo MainSystem.Ins.TimeZoneNowが不正です " + Singleton<MainSystem.MainSystem>.Ins.TimeZoneNow.ToString());
+                Debug.LogError("GetCurrentTimeZoneCostumeNo MainSystem.Ins.TimeZoneNowが不正です " + Singleton<MainSystem>.Ins.TimeZoneNow.ToString());
                 return string.Empty;
         }
     }
@@ -805,7 +802,7 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
         }
 
         // Gifts are never accepted in the Night time zone.
-        if(Singleton<MainSystem.MainSystem>.Ins.TimeZoneNow == MainSystem.MainSystem.TimeZone.Night)
+        if(Singleton<MainSystem>.Ins.TimeZoneNow == MainSystem.TimeZone.Night)
         {
             return false;
         }
@@ -1054,7 +1051,7 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
         Debug.Log(eventID);
 
         Action onTap = CreateScenarioEventFunction(scenarioData);
-        TextArea.SetTextArea(UIMntTextWindowController.WindowType.___Event, MonitoringExcelData.TextType.Scenario_EV1, eventID, onTap);
+        TextArea.SetTextArea(UIMntTextWindowController.WindowType.Event, MonitoringExcelData.TextType.Scenario_EV1, eventID, onTap);
     }
 
     /// <summary>
@@ -1173,7 +1170,7 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
         Singleton<CornerButton>.Ins.setButtonsLock(true);
         Singleton<CornerButton>.Ins.setVisible(false);
 
-        SoundMan.RequestSE(SEList.SC_IN);
+        SoundMan.RequestSE(SEList.UI_MONITOR_CAMERA);
         // Topics from his spoken line keep the normal camera. Other objects switch to their event
         // camera and hide the character.
         if (objectName != "HisMuttered")
@@ -1204,14 +1201,14 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
         };
 
         Action onTap = () => CreateTopicGetDialog(topicID, dialogEnd);
-        TextArea.SetTextArea(UIMntTextWindowController.WindowType._PLTweet, MonitoringExcelData.TextType._____Tweet_P, PLReactionTextID, onTap);
+        TextArea.SetTextArea(UIMntTextWindowController.WindowType.PLTweet, MonitoringExcelData.TextType._____Tweet_P, PLReactionTextID, onTap);
     }
 
     #region シーン管理
     public void SceneStart()
     {
         // The history entry is added before any tutorial or event starts.
-        Singleton<MainSystem.MainSystem>.Ins.AddSceneHistory("Monitor");
+        Singleton<MainSystem>.Ins.AddSceneHistory("Monitor");
         PlayENVSE();
 
         MonitorPlayer.SetVisibleAtEventCamera(true);
@@ -1236,7 +1233,7 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
         }
 
         // A camera other than Normal is locked, so the player cannot change it during this table.
-        if (CurrentEPTable.CameraSetting != MonitoringExcelData.CameraSetting.Normal)
+        if (CurrentEPTable.CameraSetting != CameraChanger.MonitoringCameraType.None)
         {
             Debug.Log("カメラ指定　=> " + CurrentEPTable.CameraSetting.ToString());
             Singleton<CameraChanger>.Ins.Change(CurrentEPTable.CameraSetting);
@@ -1331,7 +1328,7 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
     /// 次のシーンに行ったときのイベント切り替え [hm999]
     /// </summary>
     /// <param name="zone"></param>
-    public void TimeChange(MainSystem.MainSystem.TimeZone zone)
+    public void TimeChange(MainSystem.TimeZone zone)
     {
         // Pending priority events are closed before the tables are reloaded for the new zone.
         ExitSPEvent();
@@ -1361,14 +1358,14 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
 
     void PlayENVSE()
     {
-        switch(Singleton<MainSystem.MainSystem>.Ins.TimeZoneNow)
+        switch(Singleton<MainSystem>.Ins.TimeZoneNow)
         {
 
-            case MainSystem.MainSystem.TimeZone.Morning:
+            case MainSystem.TimeZone.Morning:
                 SoundMan.RequestSE(SEList.ENV_MONITOR_MORNING_PLAY);
                 break;
 
-            case MainSystem.MainSystem.TimeZone.Night:
+            case MainSystem.TimeZone.Night:
                 SoundMan.RequestSE(SEList.ENV_MONITOR_NIGHT_PLAY);
                 break;
         }
@@ -1378,7 +1375,7 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
     {
         // Every zone other than Morning stops the night sound. PlayENVSE starts no sound for
         // Afternoon.
-        if (Singleton<MainSystem.MainSystem>.Ins.TimeZoneNow == MainSystem.MainSystem.TimeZone.Morning)
+        if (Singleton<MainSystem>.Ins.TimeZoneNow == MainSystem.TimeZone.Morning)
         {
             SoundMan.RequestSE(SEList.ENV_MONITOR_MORNING_STOP);
         }

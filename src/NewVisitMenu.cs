@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using AOISAKIHARUTO_VISIT;
-using AOISAKIHARUTO_MONITOR;
-using SceneVariable;
 using UnityEngine.SceneManagement;
 using AB;
 

@@ -380,7 +380,7 @@ public class PlayerController : MonoBehaviour
 		{
 			// Only renderers that were enabled at the last hide come back. Showing without a prior
 			// hide does nothing.
-			if(modelrenderer.IsEmpty())
+			if(modelrenderer.isEmpty())
 			{
 				return;
 			}

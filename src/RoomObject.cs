@@ -218,7 +218,7 @@ public class RoomObject : Singleton<RoomObject>, ISceneEventHandler, ITimeChange
 				continue;
 			}
 
-			if (TopicMan.Ins.GetTopicState(data.TopicID) != TopicState.Read)
+			if (TopicMan.Ins.GetTopicState(data.TopicID) != TopicMan.TopicState.NotGet)
 			{
 				continue;
 			}
@@ -567,7 +567,7 @@ public class RoomObject : Singleton<RoomObject>, ISceneEventHandler, ITimeChange
 
 	private bool CanCreateTopicIcon(MonitoringObjectList.ObjectData itemData)
 	{
-		if (TopicMan.Ins.GetTopicState(itemData.TopicID) != TopicState.Read)
+		if (TopicMan.Ins.GetTopicState(itemData.TopicID) != TopicMan.TopicState.NotGet)
 		{
 			return false;
 		}

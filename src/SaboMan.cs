@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using DorleTix.FileUtility;
 
 /// <summary>
 /// サボり状態時のつぶやくセリフを管理するクラス

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using Preference;
 using SaveUtil;
 using UnityEngine;
-using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// セーブデータ管理。
@@ -277,7 +276,7 @@ public class SaveDataManager : Singleton<SaveDataManager>
     /// <summary>
     /// 【セーブデータ格納】
     /// </summary>
-    public void SetSaveData<T>(SaveDataBase savedata) where T : SaveDataBase
+    public void SetSaveData<T>(T savedata) where T : SaveDataBase
     {
         // 型
         Type t = typeof(T);

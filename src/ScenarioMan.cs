@@ -303,7 +303,7 @@ public class ScenarioMan : InitSingleton<ScenarioMan>
         Save.SystemData sysData = SaveDataManager.I.GetSaveData<Save.SystemData>();
 
         ScenarioTableData  data = GetTableData(id, SheetName.Must);
-        if (MainSystem.CurrentChara == UIDef.Chara.SAMURAI)
+        if (MainSystem.CurrentChara == UIDef.Chara.Haruto)
         {
             // チュートリアル終了の切り替え
             if (InProgressID == "ev1_0023")
@@ -1292,7 +1292,7 @@ public class ScenarioMan : InitSingleton<ScenarioMan>
             return "Data/00Main/ScenarioTable1_ev_" + sheetNum;
         }
         
-        if( MainSystem.CurrentChara == UIDef.Chara.SAMURAI )
+        if( MainSystem.CurrentChara == UIDef.Chara.Haruto )
         {
             return "Data/00Main/ScenarioTable1_ev_" + (sheetNum);
         }

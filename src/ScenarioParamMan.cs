@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using DorleTix.FileUtility;
 
 /// <summary>
 /// シナリオ毎に設定される、特殊変数の値を管理する

@@ -112,7 +112,7 @@ public class ShopSystem : BaseSystem
 		_IsEndInit = true;
 	}
 
-	public void Activate(bool active)
+	public override void Activate(bool active)
 	{
 		Init();
 

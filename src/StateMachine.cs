@@ -249,7 +249,9 @@ public class StateMachine<T>
     /// <param name="callEnter">終了時に開始するステート側の開始処理を
     /// 呼ばない場合はfalseを渡す
     /// 遷移先ステートの開始処理を呼びたいのでデフォルト値はtrue</param>
-    public void SetState( T key, bool callEnter = true, bool callExit = true )
+    /// <param name="logging">遷移をログに出す（systemLogging も同じ）。IsForceInit・stopCurrent・force は
+    /// 退場と開始を必ず呼ぶ指定で、既定の動きと同じ</param>
+    public void SetState( T key, bool callEnter = true, bool callExit = true, bool IsForceInit = false, bool logging = false, bool systemLogging = false, bool stopCurrent = false, bool force = false )
     {
         if( !this._StateTable.ContainsKey( key ) )
         {
@@ -262,6 +264,11 @@ public class StateMachine<T>
         // The current state is switched before the exit action runs, so code inside ExitState
         // already sees the new CurrentState; the next key is passed as its argument.
         this._CurrentState = this._StateTable[ key ];
+
+        if( logging || systemLogging )
+        {
+            DebugLog( preState.Key + " => " + key );
+        }
 
         // 終了処理を呼ぶかどうか
         if( callExit )

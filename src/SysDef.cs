@@ -6,6 +6,14 @@ using UnityEngine;
 public class SysDef
 {
     public const int VERSION = 1;
+
+    /// <summary>
+    /// シーン番号（SceneDefine）のうち、ビルドに含まれないデバッグシーン。メインシステムを自前で持つ
+    /// </summary>
+    public enum SceneIndex
+    {
+        DebugScene = 14,
+    }
     /// <summary>
     /// _InGameStartState列挙体を使用してください
     /// NEW_GAME      初めから

@@ -3,7 +3,6 @@
 using UnityEngine;
 using System.Text;
 using System.Collections.Generic;
-using AOISAKIHARUTO_DEFINE;
 using Save;
 
 /// <summary>

@@ -1037,7 +1037,7 @@ public class TopicMan : InitSingleton<TopicMan>
     // ● 汎用処理
     //=========================================================================
     // 型からRawImageNameに変換
-    private string ToSpriteName(Type t)
+    public string ToSpriteName(Type t)
     {
         switch (t)
         {

@@ -261,9 +261,9 @@ public class TopicTextMan : InitSingleton<TopicTextMan>
     public bool IsKeyAndSenderPL()
     {
         if (!IsTopicProgress) { return false; }
-        // Only PlayerSelect recruitment topics pass this check. GetTopicData is called even for
+        // Only Key topics pass this check. GetTopicData is called even for
         // "bo" IDs.
-        if (Singleton<TopicMan>.Ins.GetTopicData(NowTopic.TableID).Type == TopicMan.TopicType.PlayerSelect)
+        if (Singleton<TopicMan>.Ins.GetTopicData(NowTopic.TableID).Type == TopicMan.Type.Key)
         {
             return IsSenderPL();
         }

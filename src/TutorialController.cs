@@ -324,7 +324,7 @@ public class TutorialController : UIMonoBehaviour
         Debug.Log( ( "ExecTutorial => ID " + TutorialData.ID ).Lime() );
 
         // Types other than Explanation and Operation skip straight to showing the generic guide.
-        if( TutorialData.Type == TutorialMan.Type.Explanation )
+        if( TutorialData.Type == TutorialMan.Type.Text )
         {
             _StateMachine.SetState( State.SaboTalk, stopCurrent:true, force:true );
         }
@@ -444,7 +444,7 @@ public class TutorialController : UIMonoBehaviour
                 return;
             }
 
-            SoundMan.RequestSE( SystemSE.SysSE_Select01, null );
+            SoundMan.RequestSE( (int)SoundDefine.SEList.UI_MENUBEEP, null );
 
             SetTextNext();
 
@@ -590,7 +590,7 @@ public class TutorialController : UIMonoBehaviour
         // Guards against late clicks after the tutorial has ended, and against explanation steps,
         // since listeners are only meant for operation steps.
         if( isActive == false ) return;
-        if( TutorialData.Type == TutorialMan.Type.Explanation ) return;
+        if( TutorialData.Type == TutorialMan.Type.Text ) return;
 
         Debug.Log("OnOperateOK".Cyan());
 
@@ -753,7 +753,7 @@ public class TutorialController : UIMonoBehaviour
     {
         Debug.Log( "[TutorialController][PlaySaboVoice]" );
 
-        SoundMan.RequestSE( TalkSE.SE_003, null );
+        SoundMan.RequestSE( (int)SoundDefine.SEList.UI_SABOCHAN_VOICE, null );
     }
 
     void SetSaboAnimationDelay()

@@ -389,7 +389,7 @@ public class UIAdventureTextArea : UIMonoBehaviour, IPointerClickHandler, IPoint
 
             if (_npcImages != null)
             {
-                if(_npcDirection == AdventureEventMan.NPCDirection.Visible)
+                if(_npcDirection == AdventureEventMan.NPCDirection.Normal)
                 {
 
                     _npcImages.ForEach(c => {  c.color = Color.white; });
@@ -420,7 +420,7 @@ public class UIAdventureTextArea : UIMonoBehaviour, IPointerClickHandler, IPoint
         Material mat = null;
 
         //暗い場合
-        if (bgDirection == AdventureEventMan.BGDirection.Dark)
+        if (bgDirection == AdventureEventMan.BGDirection.Sepia)
         {
 
             //セピア状態のNPC

@@ -1,4 +1,3 @@
-using CommonDefine;
 using AndroidOBBManage;
 
 public class UICommonCtrl : UIMonoBehaviour

@@ -30,7 +30,7 @@ public class UIGalleryTelephone : UIMonoBehaviour
     }
     [Serializable]
     private class StateMachine : StateMachine<State> { }
-    private TelephoneEventMan.TelephoneEventData _event = null;
+    private TelephoneEventMan.TelephoneEventData _event;
     /// <summary>
     /// Event IDs are strings; a call always starts from the event with ID "0000".
     /// </summary>

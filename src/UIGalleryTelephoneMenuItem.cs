@@ -8,7 +8,7 @@ using Purchase;
 public class UIGalleryTelephoneMenuItem : UIMonoBehaviour
 {
 
-   private TelephoneTableMan.TelephoneTableData _data = null;
+   private TelephoneTableMan.TelephoneTableData _data;
     private UIButton _button  = null;
     private GameObject _buyIcon = null;
     private Text _title = null;

@@ -114,7 +114,7 @@ public class UIGalleryTelephoneTextArea : UIMonoBehaviour
         // A tap before the line is fully shown is ignored; it does not skip the text.
         if (this._isEndText)
         {
-            SoundMan.RequestSE(SoundDefine.SEList.SE_APPLI_TAP);
+            SoundMan.RequestSE(SoundDefine.SEList.UI_TEXTSKIP);
             this.IsTapWindow = true;
         }
     }

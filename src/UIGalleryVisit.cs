@@ -249,7 +249,7 @@ public class UIGalleryVisit : UIMonoBehaviour
 
 		// 購入時の処理
 		System.Action<ShopItemMan.Data> buySucceedAction = (data) => {
-			SoundMan.RequestSE(SoundDefine.SEList.MENU_COIN);
+			SoundMan.RequestSE(SoundDefine.SEList.UI_GET);
 
 			// 閉じる処理＝ショップページを開く
 			System.Action backShopPageAction = () => {
@@ -496,7 +496,7 @@ public class UIGalleryVisit : UIMonoBehaviour
 
 			// 注目人視点での思い出は、本編クリア or 購入するまで開けない
 			if (data.Type == VisitTableMan.Type.Monitor) {
-				int topicIndex = (int)TopicMan.TopicType.MemorialPerson;
+				int topicIndex = (int)TopicMan.SheetNameType.wk;
 				var topicData = Singleton<TopicMan>.Ins.TableDataList[topicIndex]
 								.Where(		d => d.SetSPVisitID == data.ID)
 								.FirstOrDefault();

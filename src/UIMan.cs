@@ -24,7 +24,7 @@ public class UIMan : Singleton<UIMan>
     /// <summary>
     /// ギャラリー訪問で使用するシナリオ開始設定データ
     /// </summary>
-    private VisitTableMan.VisitTableData _GlalleryVisitData = null;
+    private VisitTableMan.VisitTableData _GlalleryVisitData;
 
     /// <summary>
     /// ギャラリーの訪問開始？

@@ -1,4 +1,3 @@
-using DaltaRo;
 using UnityEngine;
 using UnityEngine.UI;
 

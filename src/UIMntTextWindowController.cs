@@ -43,7 +43,7 @@ public class UIMntTextWindowController : UIMonoBehaviour
         }
     }
 
-    public void TextCancel( WindowType windowType, bool invokeMethod )
+    public void TextCancel( WindowType windowType, bool invokeMethod = false )
     {
         switch( windowType )
         {

@@ -472,7 +472,7 @@ public class UITitleOption : UIMonoBehaviour
 			//	リストア実施
 			Singleton<DialogSystem>.Ins.CreateDialog("dia_3001");
 			//	ローディングダイアログ表示
-			Singleton<DialogSystem>.Ins.OpenLoadingDialog(isProgress: true);
+			Singleton<DialogSystem>.Ins.OpenLoadingDialog(useGauge: true);
 
 			//	ダウンロードのゲージ
 			Singleton<DialogSystem>.Ins.SetProgress(0.0f);

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public class VisitItem : UIMonoBehaviour
 {
-    VisitTableMan.VisitTableData _Data = null;
+    VisitTableMan.VisitTableData _Data;
 
     UIButton _Button = null;
     Text _VisitNameText = null;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using DialogSystem;
+using static DialogSystem;
 
 
 /// <summary>
@@ -50,7 +50,7 @@ public class VisitationPauseControll : Singleton<VisitationPauseControll>, INonP
             bt.button1event = () => OpenSetting();
             bt.buttonCancel = () => Resume();
         }
-        Singleton<DialogSystem.DialogSystem>.Ins.CreateDialog(DialogID, bt, string.Empty);
+        Singleton<DialogSystem>.Ins.CreateDialog(DialogID, bt, string.Empty);
     }
 
     //最初に戻る

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using AdventureMan;
-using MonitorQuestMan;
+using static AdventureMan;
+using static MonitorQuestMan;
 using SaveUtil;
 using UnityEngine;
 using Debug = System.Diagnostics.Debug;

@@ -1,5 +1,5 @@
 using System;
-using GallerySystem;
+using static GallerySystem;
 using SaveUtil;
 using UnityEngine;
 
@@ -24,7 +24,7 @@ namespace Save {
             // プレイヤー情報を持つイベントか
             GalleryInfo info = Haruto;
             // Both paths return the same entry.
-            if (MainSystem.MainSystem.Ins == null)
+            if (MainSystem.Ins == null)
             {
                 return info;
             }

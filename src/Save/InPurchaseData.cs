@@ -49,7 +49,7 @@ namespace Save {
 				return false;
 			}
 
-			bool ret =	Save.Singleton<global::ShopItemMan>.Ins.IsExistFullPackBundle(chara);
+			bool ret =	global::Singleton<ShopItemMan>.Ins.IsExistFullPackBundle(chara);
 			
 			return ret;
 		}
@@ -68,7 +68,7 @@ namespace Save {
 				return false;
 			}
 
-			string 	productid = Save.Singleton<global::ShopItemMan>.Ins.GetProductID(id);
+			string 	productid = global::Singleton<ShopItemMan>.Ins.GetProductID(id);
 			bool	ret = AB.AssetBundleManager.IsExistBundle(productid);
 			
 			return ret;

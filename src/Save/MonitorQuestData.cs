@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SaveUtil;
-using MonitorQuestMan;
+using static MonitorQuestMan;
 
 namespace Save
 {

@@ -1,5 +1,5 @@
 using System;
-using MainSystem;
+using static MainSystem;
 using SaveUtil;
 
 namespace Save {

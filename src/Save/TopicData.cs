@@ -14,7 +14,7 @@ namespace Save
         /// <summary>
         /// One entry per tab kind, each created in the constructor.
         /// </summary>
-        public TopicMan.TabTopicListData[] SelectList = new TopicMan.TabTopicListData[(int)TopicMan.TabKind.MAX]; // 取っておくのはジャンルとID
+        public TopicMan.TabTopicListData[] SelectList = new TopicMan.TabTopicListData[(int)TopicMan.SelectTab.Num]; // 取っておくのはジャンルとID
         /// <summary>
         /// Five counter sets with the default 4 bits per counter.
         /// </summary>

@@ -1,0 +1,6 @@
+/// <summary>
+/// PauseManager が止めないコンポーネントの目印
+/// </summary>
+public interface INonPause
+{
+}
