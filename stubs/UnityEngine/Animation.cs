@@ -106,6 +106,15 @@ namespace UnityEngine
 
         static readonly List<Animator> s_Exiting = new List<Animator>();
         [NonSerialized] int m_EnteredFrame;
+        [NonSerialized] bool m_Entered;
+
+        /// <summary>The first time the animator becomes active it enters its first state.</summary>
+        internal void Activated()
+        {
+            if (m_Entered) return;
+            m_Entered = true;
+            if (!string.IsNullOrEmpty(state) && !m_Layers.ContainsKey(0)) Enter(state, 0);
+        }
 
         [NonSerialized] readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
         [NonSerialized] readonly Dictionary<int, string> m_Layers = new Dictionary<int, string>();
@@ -154,6 +163,7 @@ namespace UnityEngine
         {
             if (layer < 0) layer = 0;
             string old = CurrentStateName(layer);
+            m_Entered = true;
             m_Layers[layer] = stateName;
             if (layer != 0) return;
             if (old != stateName && Behaviour(old) is StateMachineBehaviour exit) Safe(() => exit.OnStateExit(this, Info(old), 0));

@@ -115,6 +115,7 @@ namespace UnityEngine
             {
                 foreach (Component c in g.m_Components.ToArray())
                 {
+                    if (active && c is Animator anim && !anim.m_Destroyed) anim.Activated();
                     if (!(c is MonoBehaviour mb) || mb.m_Destroyed) continue;
                     if (active) { if (!g.activeInHierarchy) break; Activate(mb); }
                     else Deactivate(mb);

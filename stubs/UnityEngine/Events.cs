@@ -43,13 +43,18 @@ namespace UnityEngine.Events
             foreach (PersistentCall call in m_PersistentCalls.ToArray())
             {
                 if (call.m_Target == null) continue;
+                int given = call.m_Argument != null ? 1 : args.Length;
                 MethodInfo m = call.m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .Where(x => x.Name == call.m_MethodName).OrderBy(x => x.GetParameters().Length == (call.m_Argument != null ? 1 : args.Length) ? 0 : 1).FirstOrDefault();
+                    .Where(x => x.Name == call.m_MethodName && x.GetParameters().Length >= given && x.GetParameters().Skip(given).All(p => p.IsOptional))
+                    .OrderBy(x => x.GetParameters().Length)
+                    .ThenBy(x => call.m_Argument != null && x.GetParameters()[0].ParameterType == typeof(string) && !float.TryParse(call.m_Argument, out float _) ? 0 : 1)
+                    .FirstOrDefault();
                 if (m == null) { Debug.LogError("UnityEvent: no method " + call.m_MethodName + " on " + call.m_Target.name); continue; }
                 ParameterInfo[] ps = m.GetParameters();
-                object[] callArgs = ps.Length == 0 ? null
-                    : call.m_Argument != null ? new[] { ObjectTable.Convert(call.m_Argument, ps[0].ParameterType, null) }
-                    : args.Take(ps.Length).ToArray();
+                object[] callArgs = ps.Select((p, i) =>
+                    i >= given ? p.DefaultValue
+                    : call.m_Argument != null ? ObjectTable.Convert(call.m_Argument, p.ParameterType, null)
+                    : args[i]).ToArray();
                 try { m.Invoke(call.m_Target, callArgs); }
                 catch (TargetInvocationException e) { EngineLoop.LogException(e); }
             }

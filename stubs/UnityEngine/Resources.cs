@@ -32,7 +32,8 @@ namespace UnityEngine
         static bool IsArt(Type t)
         {
             return typeof(Sprite).IsAssignableFrom(t) || typeof(Texture).IsAssignableFrom(t) || t == typeof(AudioClip) || t == typeof(Material)
-                || t == typeof(AnimationClip) || t == typeof(Font) || typeof(RuntimeAnimatorController).IsAssignableFrom(t) || t == typeof(Mesh) || t == typeof(Shader);
+                || t == typeof(AnimationClip) || t == typeof(Font) || typeof(RuntimeAnimatorController).IsAssignableFrom(t) || t == typeof(Mesh) || t == typeof(Shader)
+                || t == typeof(Audio.AudioMixer) || t == typeof(Audio.AudioMixerGroup);
         }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
