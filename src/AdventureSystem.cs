@@ -212,8 +212,12 @@ public class AdventureSystem : Singleton<AdventureSystem>
 
         InputField lastName = dialog.GetDeepChildComponent<InputField>("LastName");
         InputField firstName = dialog.GetDeepChildComponent<InputField>("FirstName");
-        lastName.text = Singleton<TextReplace>.Ins.Reg_PL_M;
-        firstName.text = Singleton<TextReplace>.Ins.Reg_PL_N;
+        // 名前が決まっていれば入れておく（未設定ならダイアログの初期値のまま）
+        if (Singleton<TextReplace>.Ins.Reg_PL_M.HasValue())
+        {
+            lastName.text = Singleton<TextReplace>.Ins.Reg_PL_M;
+            firstName.text = Singleton<TextReplace>.Ins.Reg_PL_N;
+        }
 
         dialog.GetDeepChildComponent<Button>("OK").onClick.AddListener(() =>
         {

@@ -140,10 +140,11 @@ public class SceneMan : Singleton<SceneMan>
 
         if (!isSwitchOnly)
         {
-            yield return SceneManager.LoadSceneAsync(ToBuildIndex(IsHome(scene) ? Scene.MainMenu : scene), LoadSceneMode.Single);
+            // ホームは監視を先に読む（メインメニューのマスコットが監視の状態を見るため）
+            yield return SceneManager.LoadSceneAsync(ToBuildIndex(IsHome(scene) ? Scene.Monitoring : scene), LoadSceneMode.Single);
             if (IsHome(scene))
             {
-                yield return SceneManager.LoadSceneAsync(ToBuildIndex(Scene.Monitoring), LoadSceneMode.Additive);
+                yield return SceneManager.LoadSceneAsync(ToBuildIndex(Scene.MainMenu), LoadSceneMode.Additive);
             }
             // 新しいシーンの Start を待つ
             yield return null;

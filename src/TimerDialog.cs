@@ -16,12 +16,15 @@ public class TimerDialog : UIMonoBehaviour
 
 	public void Open()
 	{
-		gameObject.SetActive(true);
+		this.GetDeepChildObject("Window").SetActive(true);
 	}
 
+	/// <summary>
+	/// 閉じるのは Window だけ（メニューが子を表示し直しても出てこないように）
+	/// </summary>
 	public void Close()
 	{
-		gameObject.SetActive(false);
+		this.GetDeepChildObject("Window").SetActive(false);
 	}
 
 	/// <summary>

@@ -24,6 +24,17 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Under a disabled canvas nothing is drawn or touched.</summary>
+        static bool Hidden(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                Canvas c = t.GetComponent<Canvas>();
+                if (c != null && !c.enabled) return true;
+            }
+            return false;
+        }
+
         static bool BlocksRaycasts(GameObject go)
         {
             for (Transform t = go.transform; t != null; t = t.parent)
@@ -40,7 +51,7 @@ namespace UnityEngine
             GameObject go = Find(path);
             if (go == null) return "no object " + path;
             if (!go.activeInHierarchy) return "not active: " + path;
-            if (!BlocksRaycasts(go)) return "not touchable: " + path;
+            if (!BlocksRaycasts(go) || Hidden(go)) return "not touchable: " + path;
             Vector3 pos = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             EventSystem.PointerTarget = go;
             Physics.PointerCollider = go.GetComponent<Collider>();
@@ -75,6 +86,8 @@ namespace UnityEngine
         static void Write(StringBuilder sb, GameObject go, int depth)
         {
             if (!go.activeInHierarchy) return;
+            Canvas canvas = go.GetComponent<Canvas>();
+            if (canvas != null && !canvas.enabled) return;
             sb.Append(' ', depth * 2).Append(go.name);
             foreach (Component c in go.m_Components)
             {

@@ -65,7 +65,9 @@ namespace UnityEngine
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (IsNull(go)) return;
-            SceneRegistry.MoveToDontDestroy(go.transform.root.gameObject);
+            // Only a root object is kept; for a child Unity warns and keeps nothing.
+            if (go.transform.parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects"); return; }
+            SceneRegistry.MoveToDontDestroy(go);
         }
 
         // ---- finding ----
