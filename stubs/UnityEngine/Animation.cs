@@ -25,11 +25,13 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string m_Name;
+        internal float m_Elapsed;
         public int fullPathHash { get { return Animator.StringToHash("Base Layer." + m_Name); } }
         public int shortNameHash { get { return Animator.StringToHash(m_Name ?? ""); } }
         [Obsolete] public int nameHash { get { return fullPathHash; } }
         public int tagHash { get { return 0; } }
-        public float normalizedTime { get { return 1f; } }
+        /// <summary>A clip lasts a second and is finished at once: 1 when entered, then one more a second of play.</summary>
+        public float normalizedTime { get { return 1f + m_Elapsed; } }
         public float length { get { return 1f; } }
         public float speed { get { return 1f; } }
         public float speedMultiplier { get { return 1f; } }
@@ -118,6 +120,7 @@ namespace UnityEngine
 
         [NonSerialized] readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
         [NonSerialized] readonly Dictionary<int, string> m_Layers = new Dictionary<int, string>();
+        [NonSerialized] readonly Dictionary<int, float> m_LayerStart = new Dictionary<int, float>();
         [NonSerialized] readonly Dictionary<string, StateMachineBehaviour> m_Behaviours = new Dictionary<string, StateMachineBehaviour>();
         [NonSerialized] RuntimeAnimatorController m_Controller;
 
@@ -165,6 +168,7 @@ namespace UnityEngine
             string old = CurrentStateName(layer);
             m_Entered = true;
             m_Layers[layer] = stateName;
+            m_LayerStart[layer] = Time.time;
             if (layer != 0) return;
             if (old != stateName && Behaviour(old) is StateMachineBehaviour exit) Safe(() => exit.OnStateExit(this, Info(old), 0));
             if (Behaviour(stateName) is StateMachineBehaviour enter) Safe(() => enter.OnStateEnter(this, Info(stateName), 0));
@@ -208,12 +212,18 @@ namespace UnityEngine
             return b;
         }
 
-        public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
-        public void Play(string stateName, int layer, float normalizedTime) { Enter(stateName.Contains(".") ? stateName.Substring(stateName.LastIndexOf('.') + 1) : stateName, layer); }
-        public void Play(int stateNameHash) { Play(stateNameHash, -1, 0f); }
-        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, 0f); }
-        public void Play(int stateNameHash, int layer, float normalizedTime) { Enter(NameOf(stateNameHash), layer); }
+        public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
+        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            string name = stateName.Contains(".") ? stateName.Substring(stateName.LastIndexOf('.') + 1) : stateName;
+            // Without a start time, the state that is already playing goes on.
+            if (float.IsNegativeInfinity(normalizedTime) && CurrentStateName(layer < 0 ? 0 : layer) == name) return;
+            Enter(name, layer);
+        }
+        public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
+        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
+        public void Play(int stateNameHash, int layer, float normalizedTime) { Play(NameOf(stateNameHash), layer, normalizedTime); }
         public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = 0f) { Play(stateName, layer); }
         public void CrossFade(string stateName, float duration) { Play(stateName, -1); }
         public void CrossFade(string stateName, float duration, int layer) { Play(stateName, layer); }
@@ -248,7 +258,12 @@ namespace UnityEngine
         public float GetFloat(int id) { return m_Params.TryGetValue(id, out object v) && v is float f ? f : 0f; }
         public bool IsParameterControlledByCurve(string name) { return false; }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return Info(CurrentStateName(layerIndex)); }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            AnimatorStateInfo info = Info(CurrentStateName(layerIndex));
+            if (m_LayerStart.TryGetValue(layerIndex, out float start)) info.m_Elapsed = (Time.time - start) * speed;
+            return info;
+        }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
         public bool IsInTransition(int layerIndex) { return false; }
@@ -256,7 +271,7 @@ namespace UnityEngine
         public float GetLayerWeight(int layerIndex) { return 1f; }
         public void SetLayerWeight(int layerIndex, float weight) { }
         public void Update(float deltaTime) { }
-        public void Rebind() { m_Layers.Clear(); }
+        public void Rebind() { m_Layers.Clear(); m_LayerStart.Clear(); }
         public void StopPlayback() { }
         public Transform GetBoneTransform(HumanBodyBones bone) { return null; }
         public void SetLookAtPosition(Vector3 p) { }
