@@ -790,11 +790,13 @@ public class MainMenuSystem : BaseSystem
         SetupButtonList();
         SetActiveChildren(true);
 
-        // Locks are set before the state is chosen, because entering Normal refreshes the display
-        // from these states.
+        // The tutorial check runs first: it is what notices that the last step is done, so the
+        // locks below see the tutorial as ended. Locks are still set before the state is chosen,
+        // because entering Normal refreshes the display from these states.
+        bool isTutorialStart = Singleton<TutorialMan>.Ins.CheckInprogStartProc();
         CheckButtonLock();
 
-        if (Singleton<TutorialMan>.Ins.CheckInprogStartProc())
+        if (isTutorialStart)
         {
             TutorialController.Ins.TutorialStart();
             _StateMachine.SetState(State.Tutorial, true, true);

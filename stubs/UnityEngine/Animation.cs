@@ -25,8 +25,9 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string m_Name;
+        internal string m_Layer;
         internal float m_Elapsed;
-        public int fullPathHash { get { return Animator.StringToHash("Base Layer." + m_Name); } }
+        public int fullPathHash { get { return Animator.StringToHash((m_Layer ?? "Base Layer") + "." + m_Name); } }
         public int shortNameHash { get { return Animator.StringToHash(m_Name ?? ""); } }
         [Obsolete] public int nameHash { get { return fullPathHash; } }
         public int tagHash { get { return 0; } }
@@ -36,7 +37,7 @@ namespace UnityEngine
         public float speed { get { return 1f; } }
         public float speedMultiplier { get { return 1f; } }
         public bool loop { get { return false; } }
-        public bool IsName(string name) { return m_Name != null && (name == m_Name || name == "Base Layer." + m_Name || name.EndsWith("." + m_Name)); }
+        public bool IsName(string name) { return m_Name != null && (name == m_Name || name == (m_Layer ?? "Base Layer") + "." + m_Name || name.EndsWith("." + m_Name)); }
         public bool IsTag(string tag) { return false; }
     }
 
@@ -101,6 +102,8 @@ namespace UnityEngine
         [SerializeField] internal string state = "";
         /// <summary>Trigger>State pairs: a trigger that moves the controller to a state.</summary>
         [SerializeField] internal string[] transitions = new string[0];
+        /// <summary>The controller's layer names by index (a state's full path is layer.state); "Base Layer" when not given.</summary>
+        [SerializeField] internal string[] layers = new string[0];
         /// <summary>State>Type pairs: the StateMachineBehaviours on a state.</summary>
         [SerializeField] internal string[] behaviours = new string[0];
         /// <summary>State>Method pairs: the animation events a state raises.</summary>
@@ -261,6 +264,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             AnimatorStateInfo info = Info(CurrentStateName(layerIndex));
+            if (layerIndex >= 0 && layerIndex < layers.Length) info.m_Layer = layers[layerIndex];
             if (m_LayerStart.TryGetValue(layerIndex, out float start)) info.m_Elapsed = (Time.time - start) * speed;
             return info;
         }
