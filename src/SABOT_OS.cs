@@ -65,6 +65,14 @@ public class SABOT_OS : Singleton<SABOT_OS>
         _RequestState = null;
         CurrentState = first;
         ChangeWallPaper(Singleton<MainSystem>.Ins.TimeZoneNow);
+        // 最初の画面のほかは閉じておく
+        foreach (State state in new[] { State.MainMenu, State.AdvMap, State.Messenger, State.Gallery, State.Shop, State.Gift })
+        {
+            if (state != first && ToSystem(state) != null)
+            {
+                ToSystem(state).SetActiveChildren(false);
+            }
+        }
         Open(first);
         _IsStarted = true;
     }

@@ -57,8 +57,8 @@ namespace Purchase
 
         // システム
         private bool _IsRestore;
-        private static IStoreController _StoreController;          // The Unity Purchasing system.
-        private static IExtensionProvider _StoreExtensionProvider; // The store-specific Purchasing subsystems.
+        private IStoreController _StoreController;          // The Unity Purchasing system.
+        private IExtensionProvider _StoreExtensionProvider; // The store-specific Purchasing subsystems.
 
         // リストア情報
         private List<string> _RestoredList = new List<string>();
