@@ -57,7 +57,7 @@ namespace UnityEngine
         public Material[] sharedMaterials { get { return m_Materials; } set { m_Materials = value ?? new Material[0]; } }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
+        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
         public bool receiveShadows { get; set; }
         public void GetPropertyBlock(MaterialPropertyBlock block) { }
         public void SetPropertyBlock(MaterialPropertyBlock block) { }
@@ -210,7 +210,7 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
+        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
         public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
     }
@@ -247,9 +247,14 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return RaycastAll(ray, maxDistance, -1); }
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
         {
+            // The touch lands on the pointer's collider; the ray also passes every other collider
+            // whose bounds hold that point.
             Collider c = PointerCollider;
-            if (c == null || !c.gameObject.activeInHierarchy || !c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) return new RaycastHit[0];
-            return new[] { new RaycastHit { collider = c, point = c.transform.position, distance = 1f } };
+            if (c == null || !c.gameObject.activeInHierarchy || !c.enabled) return new RaycastHit[0];
+            Vector3 point = c.transform.position;
+            return new[] { c }.Concat(SceneRegistry.FindLive(typeof(Collider), false).Cast<Collider>().Where(o => o != c && o.bounds.Contains(point)))
+                .Where(o => o.enabled && (layerMask & (1 << o.gameObject.layer)) != 0)
+                .Select(o => new RaycastHit { collider = o, point = point, distance = 1f }).ToArray();
         }
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = -1) { return RaycastAll(new Ray(origin, direction), maxDistance, layerMask); }
     }
