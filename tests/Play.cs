@@ -84,6 +84,17 @@ public static class Play
         Tap("MainMenu/SABOT_OS/MainMenuSystem/Ins/Window/ButtonRest", 6);
     }
 
+    /// <summary>On the monitor: wait for his muttered topic, tap its balloon and his line, and take the topic.</summary>
+    public static string TakeMutteredTopic()
+    {
+        Tap(Menu + "Button06", 8);
+        Tap("Monitoring/UI/HisMuttered", 4);
+        Tap("Monitoring/UI/TextArea/PLTextArea", 2);
+        string text = DialogText("Dialog_01");
+        DialogOk("Dialog_01");
+        return text;
+    }
+
     static string _HomeSave;
 
     /// <summary>

@@ -12,13 +12,21 @@ namespace UnityEngine
 {
     public static class HostInput
     {
-        /// <summary>The live object at a path: root name first ("/" optional), then child names. Inactive ones too.</summary>
+        /// <summary>
+        /// The live object at a path: root name first ("/" optional), then child names. Inactive ones too; where
+        /// several children share a name, the shown one is taken (as the eye picks it on the screen).
+        /// </summary>
         public static GameObject Find(string path)
         {
-            string[] parts = path.Trim().TrimStart('/').Split(new[] { '/' }, 2);
+            string[] parts = path.Trim().TrimStart('/').Split('/');
             foreach (GameObject root in SceneRegistry.AllLive().Where(g => g.m_Transform.m_Parent == null && g.name == parts[0]))
             {
-                Transform t = parts.Length > 1 ? root.m_Transform.Find(parts[1]) : root.m_Transform;
+                Transform t = root.m_Transform;
+                for (int i = 1; i < parts.Length && t != null; i++)
+                {
+                    var named = t.m_Children.Where(c => c.name == parts[i]).ToList();
+                    t = named.FirstOrDefault(c => c.gameObject.activeSelf) ?? named.FirstOrDefault();
+                }
                 if (t != null) return t.gameObject;
             }
             return null;

@@ -1,0 +1,68 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The messenger: a topic sent, the partner's replies, a reply chosen, the log re-read.</summary>
+public class MessengerTests : GameTest
+{
+    const string Msg = "MainMenu/SABOT_OS/MessageSystem/MesSystem/";
+
+    static string[] TimeLine()
+    {
+        return HostInput.Find(Msg + "TimeLine/MessageBoard").GetComponentsInChildren<UnityEngine.UI.Text>()
+            .Select(t => t.text).Where(t => t.Length > 0).ToArray();
+    }
+
+    static void SendTopic(string topicName)
+    {
+        Play.Tap(Play.Menu + "Button04", 2);
+        Play.Tap(Msg + "MSGUI/MSGArea/MSGInputArea", 2);
+        string list = Msg + "MSGUI/MessageListPanel/ChoicesList/ListPanel/";
+        string row = Enumerable.Range(0, 5).Select(i => list + "Topic_" + i)
+            .First(r => HostInput.Find(r) != null && Play.Text(r + "/Text00") == topicName);
+        Play.Tap(row);
+        Play.Tap(Msg + "MSGUI/MSGBtn", 3);
+    }
+
+    [Fact]
+    public void ATopicSentIsAnsweredWhenHePicksUpThePhoneAndIsLogged()
+    {
+        Play.ContinueToHome(SaveDir);
+        SendTopic("公園のこと");
+        Assert.Equal(new[] { "公園って行ったことある？" }, TimeLine());
+        Assert.True(Singleton<TopicTextMan>.Ins.IsTopicProgress);
+
+        Play.Wait(30);
+
+        Assert.Equal(new[] { "公園って行ったことある？", "あるよ。ベンチがたくさんあるところだよね。", "「公園のこと」/End" }, TimeLine());
+        Assert.False(Singleton<TopicTextMan>.Ins.IsTopicProgress);
+        Assert.NotNull(Singleton<TopicLogMan>.Ins.GetTopicLog("wo1_0001"));
+
+        Play.Tap("Common/UI/Btn_Corner/Btn_Log", 2);
+        string list = "MainMenu/SABOT_OS/MessageSystem/MSG_LogListPanel/MessageList/ListPanel/";
+        Assert.Equal("プロローグ", Play.Text(list + "ListCategory/BG/Text00"));
+        Assert.Equal("公園のこと", Play.Text(list + "Topic/Text00"));
+        Play.Tap(list + "Topic", 2);
+        Assert.Contains("あるよ。ベンチがたくさんあるところだよね。", TimeLine());
+    }
+
+    [Fact]
+    public void AChosenReplyIsSentAndCountsTowardsHisPersona()
+    {
+        Play.ContinueToHome(SaveDir);
+        Play.TakeMutteredTopic();
+        Play.Tap("Common/UI/Btn_Corner/Btn_Home", 3);
+        SendTopic("天気の話");
+        Play.Wait(30);
+        Play.Tap(Msg + "MSGUI/MSGArea/MSGInputArea", 1);
+        string reply = Msg + "MSGUI/MessageListPanel/ChoicesList/ListPanel/Rep_0";
+        Assert.Equal("日向ぼっこもいいね。", Play.Text(reply + "/Text00"));
+        Play.Tap(reply);
+        Play.Tap(Msg + "MSGUI/MSGBtn", 30);
+
+        Assert.Equal(new[] { "今日はいい天気だね。", "うん、窓から光が入ってくるよ。", "日向ぼっこもいいね。", "うん、ぽかぽかだよ。",
+            "話せてよかった。またね。", "「天気の話」/End" }, TimeLine());
+        var accum = SaveDataManager.I.GetSaveData<Save.Accumulation>().Accum;
+        Assert.Equal(1f, accum.Pers2Kou[(int)MainSystem.Persona2Kou.Introvert]);
+    }
+}
