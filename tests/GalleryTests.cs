@@ -1,0 +1,51 @@
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+/// <summary>The gallery: replaying a visit seen, and a phone call bought and played.</summary>
+public class GalleryTests : GameTest
+{
+    const string Gallery = "MainMenu/SABOT_OS/GallerySystem/";
+
+    [Fact]
+    public void AVisitSeenIsListedAndReplayedWithoutMovingTheStory()
+    {
+        Play.ContinueToHome(SaveDir);
+        Assert.True(SaveDataManager.I.GetSaveData<Save.GalleryData>().GetCharacterInfo().VisitFlag["vi1_0001"]);
+        Play.Tap(Play.Menu + "Button02", 2);
+        Play.Tap(Gallery + "SelectContentsUI/panel/Button00", 2);
+        Assert.Equal("プロローグ", Play.Text(Gallery + "GalleryList_01/ListPanel/EP_0/Text"));
+        Play.Tap(Gallery + "GalleryList_01/ListPanel/はじめての面会", 2);
+        Play.Tap("Common/UI/ShopInfo/MainText/Button/DialogButton00_Play", 6);
+        Play.Tap(Play.AdvText);
+        Play.Tap(Play.AdvText, 5);
+        string v = "Visitation/Stage/VisitTextArea/";
+        Assert.Equal("はじめまして、ユウさん。", Play.Text(v + "pre_txt_his/maintext/Text_his"));
+
+        Assert.Equal("ev1_0023", Singleton<ScenarioMan>.Ins.InProgressID);
+    }
+
+    [Fact]
+    public void ABoughtPhoneCallPlaysItsLines()
+    {
+        Play.ContinueToHome(SaveDir);
+        Play.Tap(Play.Menu + "Button02", 2);
+        Play.Tap(Gallery + "SelectContentsUI/panel/Button03", 2);
+        string row = Gallery + "GalleryList_02/List/ListPanel/Tel_te1_0001";
+        Assert.Equal("はじめての電話", Play.Text(row + "/Text"));
+        Play.Tap(row, 3);
+        StandInStore.ApprovePurchases = true;
+        try { Play.Tap("Common/UI/ShopInfo/MainText/Button/DialogButton00_Buy", 30); }
+        finally { StandInStore.ApprovePurchases = false; }
+        Assert.True(Singleton<ShopItemMan>.Ins.IsBuyFromEtcID("te1_0001"));
+        Assert.Contains("購入が完了しました。", Play.DialogText("Dialog_11"));
+        Play.DialogOk("Dialog_11");
+        Assert.Equal("電話する", Play.Text("Common/UI/ShopInfo/MainText/Button/DialogButton00_Play/Text"));
+
+        Play.Tap("Common/UI/ShopInfo/MainText/Button/DialogButton00_Play", 5);
+        string text = Gallery + "TelephoneEvent/TextWindow_0/";
+        Assert.Equal("もしもし、ユウさん？", Play.Text(text + "Text"));
+        Play.Tap(text + "TextCursor", 3);
+        Assert.Equal("声が聞けてうれしいな。", Play.Text(text + "Text"));
+    }
+}
