@@ -51,6 +51,11 @@ public class StartTests : GameTest
         Assert.Contains("はじめから遊びますか", Play.DialogText("Dialog_10"));
         Play.DialogOk("Dialog_10", 5);
         Assert.Equal("ev1_0000", Singleton<ScenarioMan>.Ins.InProgressID);
+        Assert.Equal(0f, SaveDataManager.I.GetSaveData<Save.Accumulation>().Accum.Pers3Kan[(int)MainSystem.Persona3Kan.Emotion]);
+        // The guide greets the new game again.
+        Play.Tap(Play.Tutorial);
+        Play.Tap(Play.Tutorial, 4);
+        Assert.False(TutorialController.isDescription);
     }
 
     [Fact]
