@@ -95,6 +95,13 @@ public static class Play
         return text;
     }
 
+    /// <summary>The visit's closing offer of an extension, turned down (the buy question, then the shop hint).</summary>
+    public static void DeclineVisitExtension()
+    {
+        Tap(Dialog + "Dialog_10/Window/ButtonSet_0/DialogButton0_Cancel", 2);
+        DialogOk("Dialog_11", 6);
+    }
+
     static string _HomeSave;
 
     /// <summary>
@@ -130,7 +137,7 @@ public static class Play
             Tap(v + "pre_txt_select/bg_select00", 2);
             Tap(v + "pre_arrow", 2);
             Tap(v + "pre_arrow", 2);
-            Wait(4);
+            DeclineVisitExtension();
             Tap(AdvText, 6);
             Assert.True(Shown(Menu + "Button09"));
             EngineLoop.Reset();
