@@ -44,4 +44,24 @@ public class ShopTests : GameTest
         Assert.True(Singleton<ShopItemMan>.Ins.IsBuyEpisode(UIDef.Episode.EP2));
         Assert.False(Singleton<ShopItemMan>.Ins.IsBuyEpisode(UIDef.Episode.EP3));
     }
+
+    [Fact]
+    public void TheFullPackCoversEveryEpisodeAndTheFreeOneIsOwnedWithoutPaying()
+    {
+        Play.ContinueToHome(SaveDir);
+        Assert.True(Singleton<ShopItemMan>.Ins.IsBuyEpisode(UIDef.Episode.EP1));
+        Assert.False(Singleton<ShopItemMan>.Ins.IsBuyFullpack());
+
+        Play.Tap(Play.Menu + "Button03", 3);
+        Play.Tap(Shop + "SelectContentsUI/panel/Button00", 3);
+        Assert.Equal("全エピソードパック", Play.Text(Shop + "ShopItemList/BannerList/Panel/item_2/Title"));
+        Play.Tap(Shop + "ShopItemList/BannerList/Panel/item_2", 3);
+        StandInStore.ApprovePurchases = true;
+        try { Play.Tap("Common/UI/ShopInfo/MainText/Button/DialogButton00_Buy", 2); Play.DialogOk("Dialog_10", 30); }
+        finally { StandInStore.ApprovePurchases = false; }
+
+        Assert.True(Singleton<ShopItemMan>.Ins.IsBuyFullpack());
+        Assert.True(Singleton<ShopItemMan>.Ins.IsBuyEpisode(UIDef.Episode.EP6));
+        Assert.False(Singleton<ShopItemMan>.Ins.IsBuyFromEtcID("te1_0001"));
+    }
 }
