@@ -43,4 +43,22 @@ public class MonitorTests : GameTest
         // The gift's monitor quest has moved on.
         Assert.NotEqual(MonitorQuestMan.QuestProgress.NotRun, Singleton<MonitorQuestMan>.Ins.GetProgress("mq1_000101"));
     }
+
+    [Fact]
+    public void APresentArrivesTheMorningAfterItsTermIsMet()
+    {
+        Play.ContinueToHome(SaveDir);
+        Play.PassTime();
+        Play.Tap(Play.AdvText, 6);
+        Play.PassTime();
+        Play.Wait(2);
+        Assert.Equal(MainSystem.TimeZone.Morning, Singleton<MainSystem>.Ins.TimeZoneNow);
+        Assert.Equal("ハルトくんから手紙が届いたよ。", Play.Text("Adventure/Stage/UI/TextAreaPanel/Text"));
+        Play.Tap(Play.AdvText);
+        Play.Tap(Play.AdvText);
+        Play.Tap(Play.AdvText, 3);
+
+        Assert.Contains("「天気の話」の話題を手に入れた！", Play.DialogText("Dialog_01"));
+        Assert.NotEqual(TopicMan.TopicState.NotGet, Singleton<TopicMan>.Ins.GetTopicState("wh1_0001"));
+    }
 }
