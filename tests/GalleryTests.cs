@@ -2,28 +2,10 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>The gallery: replaying a visit seen, and a phone call bought and played.</summary>
+/// <summary>The gallery: a phone call bought and played (visit replays: VisitTests).</summary>
 public class GalleryTests : GameTest
 {
     const string Gallery = "MainMenu/SABOT_OS/GallerySystem/";
-
-    [Fact]
-    public void AVisitSeenIsListedAndReplayedWithoutMovingTheStory()
-    {
-        Play.ContinueToHome(SaveDir);
-        Assert.True(SaveDataManager.I.GetSaveData<Save.GalleryData>().GetCharacterInfo().VisitFlag["vi1_0001"]);
-        Play.Tap(Play.Menu + "Button02", 2);
-        Play.Tap(Gallery + "SelectContentsUI/panel/Button00", 2);
-        Assert.Equal("プロローグ", Play.Text(Gallery + "GalleryList_01/ListPanel/EP_0/Text"));
-        Play.Tap(Gallery + "GalleryList_01/ListPanel/はじめての面会", 2);
-        Play.Tap("Common/UI/ShopInfo/MainText/Button/DialogButton00_Play", 6);
-        Play.Tap(Play.AdvText);
-        Play.Tap(Play.AdvText, 5);
-        string v = "Visitation/Stage/VisitTextArea/";
-        Assert.Equal("はじめまして、ユウさん。", Play.Text(v + "pre_txt_his/maintext/Text_his"));
-
-        Assert.Equal("ev1_0023", Singleton<ScenarioMan>.Ins.InProgressID);
-    }
 
     [Fact]
     public void ABoughtPhoneCallPlaysItsLines()

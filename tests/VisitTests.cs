@@ -22,10 +22,12 @@ public class VisitTests : GameTest
         string gallery = "MainMenu/SABOT_OS/GallerySystem/";
         Play.Tap(Play.Menu + "Button02", 2);
         Play.Tap(gallery + "SelectContentsUI/panel/Button00", 2);
+        Assert.Equal("プロローグ", Play.Text(gallery + "GalleryList_01/ListPanel/EP_0/Text"));
         Play.Tap(gallery + "GalleryList_01/ListPanel/はじめての面会", 2);
         Play.Tap("Common/UI/ShopInfo/MainText/Button/DialogButton00_Play", 6);
         Play.Tap(Play.AdvText);
         Play.Tap(Play.AdvText, 5);
+        Assert.Equal("はじめまして、ユウさん。", Play.Text(Text + "pre_txt_his/maintext/Text_his"));
         Play.Tap(Text + "pre_arrow", 2);
         Play.Tap(Text + "pre_arrow", 2);
         string choice = Text + (Play.Text(Text + "pre_txt_select/bg_select00/Text_select") == "ちょっと緊張するね" ? "pre_txt_select/bg_select00" : "pre_txt_select/bg_select01");
@@ -45,5 +47,7 @@ public class VisitTests : GameTest
         Assert.False(Singleton<ShopItemMan>.Ins.IsBuyFromEtcID("vi1_0001"));
         Assert.Null(HostInput.Find(Text + "pre_txt_his"));
         Assert.DoesNotContain("もう少し話せるね", Singleton<BackLogManager>.Ins.GetComponentInChildren<UnityEngine.UI.Text>(true).text);
+        // A replay does not move the story.
+        Assert.Equal("ev1_0023", Singleton<ScenarioMan>.Ins.InProgressID);
     }
 }
