@@ -25,16 +25,24 @@ public class MessengerTests : GameTest
     }
 
     [Fact]
-    public void ATopicSentIsAnsweredWhenHePicksUpThePhoneAndIsLogged()
+    public void ATopicIsAnsweredItsQuestStampGivesAStillAndTheTalkIsLogged()
     {
         Play.ContinueToHome(SaveDir);
         SendTopic("公園のこと");
         Assert.Equal(new[] { "公園って行ったことある？" }, TimeLine());
         Assert.True(Singleton<TopicTextMan>.Ins.IsTopicProgress);
 
+        // His answer comes once he picks up his phone in the monitored room.
         Play.Wait(30);
+        Assert.Equal(new[] { "公園って行ったことある？", "あるよ。ベンチがたくさんあるところだよね。", "「公園のこと」/End" }, TimeLine().Take(3));
 
-        Assert.Equal(new[] { "公園って行ったことある？", "あるよ。ベンチがたくさんあるところだよね。", "「公園のこと」/End" }, TimeLine());
+        string stamp = Msg + "TimeLine/MessageBoard/t_MSG_Clear/";
+        Assert.Equal("監視クエスト\n「初めての差し入れ」\n終了記念", Play.Text(stamp + "Text"));
+        Play.Tap(stamp + "Button", 8);
+        Assert.True(StillController.Ins.IsDispStill);
+        Play.Tap("Common/UI/Still/MessageHome", 3);
+        Assert.Equal("スチル確認", Play.Text(stamp + "Button/Image00/Text"));
+        Assert.True(Singleton<StillMan>.Ins.StillFlags["kqs1_0001"]);
         Assert.False(Singleton<TopicTextMan>.Ins.IsTopicProgress);
         Assert.NotNull(Singleton<TopicLogMan>.Ins.GetTopicLog("wo1_0001"));
 
@@ -44,6 +52,12 @@ public class MessengerTests : GameTest
         Assert.Equal("公園のこと", Play.Text(list + "Topic/Text00"));
         Play.Tap(list + "Topic", 2);
         Assert.Contains("あるよ。ベンチがたくさんあるところだよね。", TimeLine());
+
+        Play.Tap("Common/UI/Btn_Corner/Btn_Home", 2);
+        Play.Tap(Play.Menu + "Button02", 2);
+        Play.Tap("MainMenu/SABOT_OS/GallerySystem/SelectContentsUI/panel/Button01", 2);
+        Play.Tap("MainMenu/SABOT_OS/GallerySystem/StillPanelUI/StillList/Panel/ListPanel01/kqs1_0001", 3);
+        Assert.True(StillController.Ins.IsDispStill);
     }
 
     [Fact]

@@ -41,7 +41,7 @@ public class MonitorTests : GameTest
         Assert.Equal(string.Empty, Singleton<MonitoringGiftList>.Ins.RequestGiftID);
         Assert.Equal(string.Empty, SaveDataManager.I.GetSaveData<Save.MonitorGiftData>().RequestGiftID);
         // The gift's monitor quest has moved on.
-        Assert.NotEqual(MonitorQuestMan.QuestProgress.NotRun, Singleton<MonitorQuestMan>.Ins.GetProgress("mq1_000101"));
+        Assert.NotEqual(MonitorQuestMan.QuestProgress.NotRun, Singleton<MonitorQuestMan>.Ins.GetProgress("mq1_000100"));
     }
 
     [Fact]
