@@ -13,10 +13,11 @@ public class MessengerTests : GameTest
             .Select(t => t.text).Where(t => t.Length > 0).ToArray();
     }
 
-    static void SendTopic(string topicName)
+    static void SendTopic(string topicName, int tab = 0)
     {
         Play.Tap(Play.Menu + "Button04", 2);
         Play.Tap(Msg + "MSGUI/MSGArea/MSGInputArea", 2);
+        if (tab != 0) Play.Tap(Msg + "MSGUI/MessageListPanel/TopicTabs/TopicTab0" + tab);
         string list = Msg + "MSGUI/MessageListPanel/ChoicesList/ListPanel/";
         string row = Enumerable.Range(0, 5).Select(i => list + "Topic_" + i)
             .First(r => HostInput.Find(r) != null && Play.Text(r + "/Text00") == topicName);
@@ -78,5 +79,23 @@ public class MessengerTests : GameTest
             "話せてよかった。またね。", "「天気の話」/End" }, TimeLine());
         var accum = SaveDataManager.I.GetSaveData<Save.Accumulation>().Accum;
         Assert.Equal(1f, accum.Pers2Kou[(int)MainSystem.Persona2Kou.Introvert]);
+    }
+
+    [Fact]
+    public void AnAttachedPhotoOpensEnlargedAndHoldsTheScreenUntilClosed()
+    {
+        Play.ContinueToHome(SaveDir);
+        SendTopic("おはよう", 3);
+        string panel = "MainMenu/SABOT_OS/MessageSystem/MSG_PhotoPanel";
+        Assert.False(Play.Shown(panel));
+        Play.Tap(Msg + "TimeLine/MessageBoard/t_MSG_MyPhoto/Button", 2);
+        Assert.True(Play.Shown(panel));
+
+        // While the photo is open the home button is refused.
+        Play.Tap("Common/UI/Btn_Corner/Btn_Home", 2);
+        Assert.Equal(SABOT_OS.State.Messenger, SABOT_OS.Ins.CurrentState);
+        Play.Tap(panel + "/MessageHome", 2);
+        Play.Tap("Common/UI/Btn_Corner/Btn_Home", 2);
+        Assert.Equal(SABOT_OS.State.MainMenu, SABOT_OS.Ins.CurrentState);
     }
 }
