@@ -60,5 +60,13 @@ public class MonitorTests : GameTest
 
         Assert.Contains("「天気の話」の話題を手に入れた！", Play.DialogText("Dialog_01"));
         Assert.NotEqual(TopicMan.TopicState.NotGet, Singleton<TopicMan>.Ins.GetTopicState("wh1_0001"));
+        Play.DialogOk("Dialog_01", 3);
+        Assert.Contains("「古い鍵」を手に入れた！", Play.DialogText("Dialog_01"));
+        Play.DialogOk("Dialog_01", 6);
+
+        // The present's key is kept in the gallery's items.
+        Play.Tap(Play.Menu + "Button02", 2);
+        Play.Tap("MainMenu/SABOT_OS/GallerySystem/SelectContentsUI/panel/Button02", 2);
+        Assert.Equal("古い鍵", Play.Text("MainMenu/SABOT_OS/GallerySystem/ItemPanelUI/ItemList/panel/ListPanel00/Item_item1_ID_0001/Title/Text"));
     }
 }
