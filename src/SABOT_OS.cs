@@ -51,7 +51,8 @@ public class SABOT_OS : Singleton<SABOT_OS>
 
         MenuSys = GetComponentInChildren<MainMenuSystem>(true);
         MapSys = GetComponentInChildren<UIMapSystem>(true);
-        MsgSys = GetComponentInChildren<MessageSystem>(true);
+        // メッセンジャーはシーンの直下（画面を閉じている間も会話を進めるため）
+        MsgSys = transform.root.GetComponentInChildren<MessageSystem>(true);
         GallerySys = GetComponentInChildren<GallerySystem>(true);
         ShopSys = GetComponentInChildren<ShopSystem>(true);
         GiftSys = GetComponentInChildren<GiftSystem>(true);

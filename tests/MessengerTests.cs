@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>The messenger: a topic sent, the partner's replies, a reply chosen, the log re-read.</summary>
 public class MessengerTests : GameTest
 {
-    const string Msg = "MainMenu/SABOT_OS/MessageSystem/MesSystem/";
+    const string Msg = "MainMenu/MessageSystem/MesSystem/";
 
     static string[] TimeLine()
     {
@@ -48,7 +48,7 @@ public class MessengerTests : GameTest
         Assert.NotNull(Singleton<TopicLogMan>.Ins.GetTopicLog("wo1_0001"));
 
         Play.Tap("Common/UI/Btn_Corner/Btn_Log", 2);
-        string list = "MainMenu/SABOT_OS/MessageSystem/MSG_LogListPanel/MessageList/ListPanel/";
+        string list = "MainMenu/MessageSystem/MSG_LogListPanel/MessageList/ListPanel/";
         Assert.Equal("プロローグ", Play.Text(list + "ListCategory/BG/Text00"));
         Assert.Equal("公園のこと", Play.Text(list + "Topic/Text00"));
         Play.Tap(list + "Topic", 2);
@@ -86,7 +86,7 @@ public class MessengerTests : GameTest
     {
         Play.ContinueToHome(SaveDir);
         SendTopic("おはよう", 3);
-        string panel = "MainMenu/SABOT_OS/MessageSystem/MSG_PhotoPanel";
+        string panel = "MainMenu/MessageSystem/MSG_PhotoPanel";
         Assert.False(Play.Shown(panel));
         Play.Tap(Msg + "TimeLine/MessageBoard/t_MSG_MyPhoto/Button", 2);
         Assert.True(Play.Shown(panel));

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -16,32 +17,53 @@ public class MonitorTests : GameTest
         Assert.NotEqual(TopicMan.TopicState.NotGet, Singleton<TopicMan>.Ins.GetTopicState("wh1_0001"));
     }
 
-    [Fact]
-    public void GoodsFromTheShopAreSentAndAcceptedOnTheNextWatch()
+    static void GetAndSend(string itemId, string name)
     {
-        Play.ContinueToHome(SaveDir);
         string map = "MainMenu/SABOT_OS/MapSystem/";
         Play.Tap(Play.Menu + "Button05", 2);
         Play.Tap(map + "Content/Btn_MapIcon01", 2);
         Play.Tap(map + "MapShopDialog/panel/ButtonSet_0/DialogButton0_OK", 5);
-        Play.Tap("Adventure/Stage/UI/ShopDialog/Window/ItemListPanel/List/Node_item1_ID_1001", 2);
-        Assert.Contains("「パン」をもらいますか？", Play.DialogText("Dialog_00"));
+        Play.Tap("Adventure/Stage/UI/ShopDialog/Window/ItemListPanel/List/Node_" + itemId, 2);
+        Assert.Contains("「" + name + "」をもらいますか？", Play.DialogText("Dialog_00"));
         Play.DialogOk("Dialog_00", 12);
-        Assert.Equal(1, Singleton<ItemMan>.Ins.GetItemData("item1_ID_1001").HaveCount);
+        Assert.Equal(1, Singleton<ItemMan>.Ins.GetItemData(itemId).HaveCount);
 
         Play.Tap(Play.Menu + "Button09");
         Play.Tap("MainMenu/SABOT_OS/MainMenuSystem/Ins/Window/ButtonGift", 2);
-        Play.Tap("MainMenu/SABOT_OS/GiftSystem/ItemPanelUI/ItemList/panel/ListPanel00/Item_item1_ID_1001", 2);
+        Play.Tap("MainMenu/SABOT_OS/GiftSystem/ItemPanelUI/ItemList/panel/ListPanel00/Item_" + itemId, 2);
         Play.DialogOk("Dialog_00", 8);
-        Assert.Equal(0, Singleton<ItemMan>.Ins.GetItemData("item1_ID_1001").HaveCount);
-        Assert.Equal("gs1_0001", Singleton<MonitoringGiftList>.Ins.RequestGiftID);
+        Assert.Equal(0, Singleton<ItemMan>.Ins.GetItemData(itemId).HaveCount);
         Play.Tap(Play.AdvText, 6);
+    }
+
+    [Fact]
+    public void GoodsFromTheShopAreSentAndAcceptedOnTheNextWatch()
+    {
+        Play.ContinueToHome(SaveDir);
+        GetAndSend("item1_ID_1001", "パン");
+        Assert.Equal("gs1_0001", SaveDataManager.I.GetSaveData<Save.MonitorGiftData>().RequestGiftID);
 
         Play.Tap(Play.Menu + "Button06", 6);
         Assert.Equal(string.Empty, Singleton<MonitoringGiftList>.Ins.RequestGiftID);
         Assert.Equal(string.Empty, SaveDataManager.I.GetSaveData<Save.MonitorGiftData>().RequestGiftID);
         // The gift's monitor quest has moved on.
         Assert.NotEqual(MonitorQuestMan.QuestProgress.NotRun, Singleton<MonitorQuestMan>.Ins.GetProgress("mq1_000100"));
+    }
+
+    [Fact]
+    public void AGiftWithoutAQuestIsThankedByAMessageThatStartsByItself()
+    {
+        Play.ContinueToHome(SaveDir);
+        GetAndSend("item1_ID_1002", "コーヒー豆");
+        Play.Tap(Play.Menu + "Button06", 30);
+
+        Assert.NotEqual(TopicMan.TopicState.NotGet, Singleton<TopicMan>.Ins.GetTopicState("bo1_0001"));
+        Play.Tap("Common/UI/Btn_Corner/Btn_Home", 3);
+        Play.Tap(Play.Menu + "Button04", 2);
+        string[] lines = HostInput.Find("MainMenu/MessageSystem/MesSystem/TimeLine/MessageBoard")
+            .GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToArray();
+        Assert.Contains("コーヒー豆、ありがとう。", lines);
+        Assert.Contains("さっそく淹れてみるね。", lines);
     }
 
     [Fact]
