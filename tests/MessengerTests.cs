@@ -43,6 +43,12 @@ public class MessengerTests : GameTest
         Assert.True(StillController.Ins.IsDispStill);
         Play.Tap("Common/UI/Still/MessageHome", 3);
         Assert.Equal("スチル確認", Play.Text(stamp + "Button/Image00/Text"));
+        // The topic's special visit is offered next; unpaid, it stays in the shop.
+        Assert.Contains("監視クエスト「初めての差し入れ」の特別面会を購入しますか？", Play.DialogText("Dialog_10"));
+        Play.Tap(Play.Dialog + "Dialog_10/Window/ButtonSet_0/DialogButton0_Cancel", 2);
+        Assert.Contains("特別面会はショップで購入できます。", Play.DialogText("Dialog_20"));
+        Play.Tap(Play.Dialog + "Dialog_20/Window/CloseBtn", 3);
+        Assert.False(Singleton<ShopItemMan>.Ins.IsBuyFromEtcID("vi1_0901"));
         Assert.True(Singleton<StillMan>.Ins.StillFlags["kqs1_0001"]);
         Assert.False(Singleton<TopicTextMan>.Ins.IsTopicProgress);
         Assert.NotNull(Singleton<TopicLogMan>.Ins.GetTopicLog("wo1_0001"));
