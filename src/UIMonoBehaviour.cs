@@ -54,21 +54,19 @@ public class UIMonoBehaviour : MonoBehaviour
     /// </summary>
     public GameObject CreateFromResources(string resourcesPath, Transform parent)
     {
-        Object prefab = AB.AssetBundleManager.LoadAsset(resourcesPath);
-        if (prefab == null)
-        {
-            ErrorUI("{0} がありません", resourcesPath);
-            return null;
-        }
-        GameObject obj = Instantiate(prefab, parent, false) as GameObject;
-        obj.name = prefab.name;
-        return obj;
+        return CreateFromResources(resourcesPath, parent, false);
     }
 
     /// <summary>
     /// Resources のプレハブを parent の下に生成し、そのコンポーネントを返す
     /// </summary>
     public T CreateFromResources<T>(string resourcesPath, Transform parent, bool worldPositionStays = false) where T : Component
+    {
+        GameObject obj = CreateFromResources(resourcesPath, parent, worldPositionStays);
+        return obj == null ? null : obj.GetComponent<T>() ?? obj.GetComponentInChildren<T>(true);
+    }
+
+    private GameObject CreateFromResources(string resourcesPath, Transform parent, bool worldPositionStays)
     {
         Object prefab = AB.AssetBundleManager.LoadAsset(resourcesPath);
         if (prefab == null)
@@ -78,7 +76,7 @@ public class UIMonoBehaviour : MonoBehaviour
         }
         GameObject obj = Instantiate(prefab, parent, worldPositionStays) as GameObject;
         obj.name = prefab.name;
-        return obj.GetComponent<T>() ?? obj.GetComponentInChildren<T>(true);
+        return obj;
     }
 
     /// <summary>
