@@ -32,6 +32,14 @@ public class UIHeaderTime : UIMonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// 表示中は常に今の時間帯を表示する
+	/// </summary>
+	private void Update()
+	{
+		Refresh();
+	}
+
 	private void Refresh()
 	{
 		Text text = this.GetDeepChildComponent<Text>("Text");
@@ -39,6 +47,11 @@ public class UIHeaderTime : UIMonoBehaviour
 		if (text != null && zone < _ZoneNames.Length)
 		{
 			text.text = _ZoneNames[zone];
+		}
+		Animator anim = GetComponent<Animator>();
+		if (anim != null)
+		{
+			anim.Play(Singleton<MainSystem>.Ins.TimeZoneNow.ToString(), 0);
 		}
 	}
 }

@@ -47,7 +47,10 @@ public class MessengerTests : GameTest
         Assert.Contains("監視クエスト「初めての差し入れ」の特別面会を購入しますか？", Play.DialogText("Dialog_10"));
         Play.Tap(Play.Dialog + "Dialog_10/Window/ButtonSet_0/DialogButton0_Cancel", 2);
         Assert.Contains("特別面会はショップで購入できます。", Play.DialogText("Dialog_20"));
-        Play.Tap(Play.Dialog + "Dialog_20/Window/CloseBtn", 3);
+        // The back key closes it as its close button does, on an engine that has hashed no name by string.
+        Assert.Equal("CheckDialog", HostInput.Find(Play.Dialog + "Dialog_20/Window").GetComponent<Animator>().CurrentStateName());
+        Play.Back(3);
+        Assert.False(Play.Shown(Play.Dialog + "Dialog_20"));
         Assert.False(Singleton<ShopItemMan>.Ins.IsBuyFromEtcID("vi1_0901"));
         Assert.True(Singleton<StillMan>.Ins.StillFlags["kqs1_0001"]);
         Assert.False(Singleton<TopicTextMan>.Ins.IsTopicProgress);

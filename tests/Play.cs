@@ -32,6 +32,14 @@ public static class Play
         Wait(wait);
     }
 
+    /// <summary>The back key, for one frame, then a wait.</summary>
+    public static void Back(float wait = 1f)
+    {
+        Input.PressKey(KeyCode.Escape);
+        EngineLoop.Frame();
+        Wait(wait);
+    }
+
     public static string Text(string path)
     {
         GameObject go = HostInput.Find(path);

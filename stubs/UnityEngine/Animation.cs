@@ -27,8 +27,10 @@ namespace UnityEngine
         internal string m_Name;
         internal string m_Layer;
         internal float m_Elapsed;
-        public int fullPathHash { get { return Animator.StringToHash((m_Layer ?? "Base Layer") + "." + m_Name); } }
-        public int shortNameHash { get { return Animator.StringToHash(m_Name ?? ""); } }
+        /// <summary>A state played by a hash whose name the controller does not know is named "#hash".</summary>
+        bool Unnamed { get { return m_Name != null && m_Name.StartsWith("#"); } }
+        public int fullPathHash { get { return Unnamed ? shortNameHash : Animator.StringToHash((m_Layer ?? "Base Layer") + "." + m_Name); } }
+        public int shortNameHash { get { return Unnamed ? int.Parse(m_Name.Substring(1)) : Animator.StringToHash(m_Name ?? ""); } }
         [Obsolete] public int nameHash { get { return fullPathHash; } }
         public int tagHash { get { return 0; } }
         /// <summary>A clip lasts a second and is finished at once: 1 when entered, then one more a second of play.</summary>
@@ -37,7 +39,7 @@ namespace UnityEngine
         public float speed { get { return 1f; } }
         public float speedMultiplier { get { return 1f; } }
         public bool loop { get { return false; } }
-        public bool IsName(string name) { return m_Name != null && (name == m_Name || name == (m_Layer ?? "Base Layer") + "." + m_Name || name.EndsWith("." + m_Name)); }
+        public bool IsName(string name) { return m_Name != null && (Unnamed ? Animator.StringToHash(name) == shortNameHash : name == m_Name || name == (m_Layer ?? "Base Layer") + "." + m_Name || name.EndsWith("." + m_Name)); }
         public bool IsTag(string tag) { return false; }
     }
 
@@ -152,11 +154,28 @@ namespace UnityEngine
             return h;
         }
 
-        static string NameOf(int hash)
+        [NonSerialized] bool m_NamesKnown;
+
+        /// <summary>The names of the controller that the table gives (states, triggers, layers and full paths), so that
+        /// hashes compiled into the game's code find them whatever was hashed before.</summary>
+        string NameOf(int hash)
         {
+            if (!m_NamesKnown)
+            {
+                m_NamesKnown = true;
+                var names = new HashSet<string> { state };
+                foreach (string pair in transitions.Concat(events).Concat(behaviours))
+                    foreach (string part in pair.Split('>')) names.Add(part);
+                foreach (string layer in layers.DefaultIfEmpty("Base Layer"))
+                {
+                    StringToHash(layer);
+                    foreach (string n in names.ToArray()) StringToHash(layer + "." + n);
+                }
+                foreach (string n in names) StringToHash(n);
+            }
             lock (s_Names)
             {
-                if (!s_Names.TryGetValue(hash, out string n)) return hash.ToString();
+                if (!s_Names.TryGetValue(hash, out string n)) return "#" + hash;
                 int dot = n.LastIndexOf('.');
                 return dot >= 0 ? n.Substring(dot + 1) : n;
             }
@@ -199,7 +218,7 @@ namespace UnityEngine
                 a.Enter(next, 0);
             }
         }
-        internal static void Reset() { s_Exiting.Clear(); }
+        internal static void Reset() { s_Exiting.Clear(); lock (s_Names) s_Names.Clear(); }
 
         static void Safe(Action a) { try { a(); } catch (Exception e) { EngineLoop.LogException(e); } }
         static AnimatorStateInfo Info(string name) { return new AnimatorStateInfo { m_Name = name }; }
