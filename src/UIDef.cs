@@ -80,7 +80,8 @@ public static class UIDef
         Landfills_,
         WindCape__ = 11,
 
-        None______,
+        /// <summary>場所なし。地図の自室（OK でホームへ戻る）と同じ値で、地図は中央に開く</summary>
+        None______ = MyRoom____,
     }
 
     /// <summary>
@@ -219,20 +220,20 @@ public static class UIDef
 
     public static string ToName(Location location)
     {
-        return location == Location.None______ ? string.Empty : _LocationNames[(int)location];
+        return _LocationNames[(int)location];
     }
 
     public static LocationPos ToPos(Location location)
     {
-        return location == Location.None______ ? LocationPos.None : _LocationPositions[(int)location];
+        return _LocationPositions[(int)location];
     }
 
     /// <summary>
-    /// 自室と None は AdventureMan.Area.Num
+    /// 自室（None）は AdventureMan.Area.Num
     /// </summary>
     public static AdventureMan.Area ToArea(Location location)
     {
-        return location == Location.None______ ? AdventureMan.Area.Num : _LocationAreas[(int)location];
+        return _LocationAreas[(int)location];
     }
 
     /// <summary>

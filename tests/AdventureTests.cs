@@ -21,13 +21,23 @@ public class AdventureTests : GameTest
         Play.ContinueToHome(SaveDir);
         int visits = Singleton<AdventureMan>.Ins.AreaVisitNum[(int)AdventureMan.Area.Park];
         string map = "MainMenu/SABOT_OS/MapSystem/";
+        // 自室 leads back home and takes no time.
+        Play.Tap(Play.Menu + "Button05", 2);
+        Play.Tap(map + "Content/Btn_MapIcon00");
+        Assert.Equal("自室に向かう", Play.Text(map + "MapDialog/panel/Text"));
+        Play.Tap(map + "MapDialog/panel/ButtonSet_0/DialogButton0_OK", 3);
+        Assert.Equal(SABOT_OS.State.MainMenu, SABOT_OS.Ins.CurrentState);
+        Assert.Equal(MainSystem.TimeZone.Afternoon, Singleton<MainSystem>.Ins.TimeZoneNow);
+
         Play.Tap(Play.Menu + "Button05", 2);
         Play.Tap(map + "Content/Btn_MapIcon02");
         Assert.Equal("公園に向かう", Play.Text(map + "MapDialog/panel/Text"));
         Play.Tap(map + "MapDialog/panel/ButtonSet_0/DialogButton0_OK", 4);
 
-        Assert.Equal("鳩がたくさんいる。", Play.Text("Adventure/Stage/UI/TextAreaPanel/Text"));
+        // One of the park's ordinary events (the draw follows the frames played).
+        Assert.Contains(Play.Text("Adventure/Stage/UI/TextAreaPanel/Text"), new[] { "鳩がたくさんいる。", "公園を一回りした。" });
         Play.Tap(Play.AdvText, 6);
+        Assert.Empty(EngineLoop.Exceptions);
 
         Assert.Equal(visits + 1, Singleton<AdventureMan>.Ins.AreaVisitNum[(int)AdventureMan.Area.Park]);
         Assert.Equal(MainSystem.TimeZone.Night, Singleton<MainSystem>.Ins.TimeZoneNow);
