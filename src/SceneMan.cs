@@ -197,6 +197,12 @@ public class SceneMan : Singleton<SceneMan>
         {
             yield return null;
         }
+
+        // 続きからは、セーブの進行中のシナリオを予約し直す（自動イベントの予約はメモリにしかない）
+        if (inGameStartState == SysDef.InGameStartState.CONTINUE)
+        {
+            Singleton<ScenarioMan>.Ins.ProgressScenario(Singleton<ScenarioMan>.Ins.InProgressID);
+        }
     }
 
     /// <summary>
