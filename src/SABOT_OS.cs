@@ -62,7 +62,8 @@ public class SABOT_OS : Singleton<SABOT_OS>
 
     void Start()
     {
-        State first = _RequestState ?? State.MainMenu;
+        // ギャラリーから再生した面会のあとはギャラリーの面会一覧へ戻る
+        State first = _RequestState ?? (UIMan.IsGalleryVisit ? State.Gallery : State.MainMenu);
         _RequestState = null;
         CurrentState = first;
         ChangeWallPaper(Singleton<MainSystem>.Ins.TimeZoneNow);

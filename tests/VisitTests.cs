@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Visits: the first visit recorded, and its extension that stays shut while unpaid.</summary>
+/// <summary>Visits: the first visit recorded, its replay paused by the back key, and its extension that stays shut while unpaid.</summary>
 public class VisitTests : GameTest
 {
     const string Text = "Visitation/Stage/VisitTextArea/";
@@ -28,6 +28,11 @@ public class VisitTests : GameTest
         Play.Tap(Play.AdvText);
         Play.Tap(Play.AdvText, 5);
         Assert.Equal("はじめまして、ユウさん。", Play.Text(Text + "pre_txt_his/maintext/Text_his"));
+        // The back key pauses the visit with its menu; closing the menu lets it go on.
+        Play.Back(2);
+        Assert.Equal("メニュー|ログ|設定|面会をやめる", Play.DialogText("Dialog_53"));
+        Play.Back(2);
+        Assert.False(Play.Shown(Play.Dialog + "Dialog_53"));
         Play.Tap(Text + "pre_arrow", 2);
         Play.Tap(Text + "pre_arrow", 2);
         string choice = Text + (Play.Text(Text + "pre_txt_select/bg_select00/Text_select") == "ちょっと緊張するね" ? "pre_txt_select/bg_select00" : "pre_txt_select/bg_select01");
@@ -47,7 +52,10 @@ public class VisitTests : GameTest
         Assert.False(Singleton<ShopItemMan>.Ins.IsBuyFromEtcID("vi1_0001"));
         Assert.Null(HostInput.Find(Text + "pre_txt_his"));
         Assert.DoesNotContain("もう少し話せるね", Singleton<BackLogManager>.Ins.GetComponentInChildren<UnityEngine.UI.Text>(true).text);
-        // A replay does not move the story.
+        // A replay returns to the gallery's visits and does not move the story.
+        Play.Wait(3);
+        Assert.Equal(SABOT_OS.State.Gallery, SABOT_OS.Ins.CurrentState);
+        Assert.Equal("はじめての面会", Play.Text("Common/UI/ShopInfo/MainText/ItemDetailText/Title/Text"));
         Assert.Equal("ev1_0023", Singleton<ScenarioMan>.Ins.InProgressID);
     }
 }
