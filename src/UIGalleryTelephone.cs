@@ -325,8 +325,9 @@ public class UIGalleryTelephone : UIMonoBehaviour
         };
         Action onUpdate = () =>
         {
-            // BGM does not wait for anything, and it leaves _nextEventID unchanged.
+            // BGM does not wait for anything.
             SoundMan.RequestBGM(this._event.SoundBGMID);
+            this._nextEventID = this.NextEventID(1);
             this._stateMachine.SetState(State.Alloc);
         };
         Action onExit   = () =>
@@ -358,13 +359,19 @@ public class UIGalleryTelephone : UIMonoBehaviour
     }
     private void SetupStateWait()
     {
+        GameTimer timer = new GameTimer(0f);
         Action onEnter  = () =>
         {
-            return;
+            timer.ResetTime(this._event.GeneralTime);
         };
         Action onUpdate = () =>
         {
-            // Wait and BGM never advance _nextEventID, so Alloc reloads this same event.
+            // 待機時間が過ぎたら次のイベントへ
+            if (!timer.Update())
+            {
+                return;
+            }
+            this._nextEventID = this.NextEventID(1);
             this._stateMachine.SetState(State.Alloc);
         };
         Action onExit   = () =>

@@ -33,6 +33,9 @@ public class DreamTests : GameTest
         Assert.Equal(DreamMan.StageState.New, Singleton<DreamMan>.Ins.StageFlags["dream_st1_0101"]);
 
         Play.Tap(Ui + "SelectStagePanel/panel/Area00/Stage00", 2);
+        // The first accessory comes free with the dream, as its notice says.
+        Assert.Contains("アクセサリー「ヘアピン」が使えます。", Play.DialogText("Dialog_01"));
+        Assert.True(Singleton<ShopItemMan>.Ins.IsBuyFromEtcID("ac_000"));
         Play.DialogOk("Dialog_01");
         Play.Tap(Ui + "SelectItemPanel/Button", 2);
         Play.Tap(Ui + "EnterButton", 3);

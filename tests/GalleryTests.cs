@@ -2,10 +2,22 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>The gallery: a phone call bought and played (visit replays: VisitTests).</summary>
+/// <summary>The gallery: a phone call bought and played, a memorial visit not yet open (visit replays: VisitTests).</summary>
 public class GalleryTests : GameTest
 {
     const string Gallery = "MainMenu/SABOT_OS/GallerySystem/";
+
+    [Fact]
+    public void AMemorialVisitNotYetOpenSaysSo()
+    {
+        Play.ContinueToHome(SaveDir);
+        Play.Tap(Play.Menu + "Button02", 2);
+        Play.Tap(Gallery + "SelectContentsUI/panel/Button00", 2);
+        Play.Tap("Common/UI/OS_Footer_and_Header/OS_Header/Tab_00/Tab_メモリアル", 2);
+        Play.Tap(Gallery + "GalleryList_01/ListPanel/公園の思い出", 2);
+        Assert.Contains("「公園の思い出」はまだ見られません。", Play.DialogText("Dialog_10"));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 
     [Fact]
     public void ABoughtPhoneCallPlaysItsLines()
@@ -27,7 +39,10 @@ public class GalleryTests : GameTest
         Play.Tap("Common/UI/ShopInfo/MainText/Button/DialogButton00_Play", 5);
         string text = Gallery + "TelephoneEvent/TextWindow_0/";
         Assert.Equal("もしもし、ユウさん？", Play.Text(text + "Text"));
-        Play.Tap(text + "TextCursor", 3);
+        // A wait line holds the next line back for its time, then the call goes on.
+        Play.Tap(text + "TextCursor", 1);
+        Assert.Equal("もしもし、ユウさん？", Play.Text(text + "Text"));
+        Play.Wait(3);
         Assert.Equal("声が聞けてうれしいな。", Play.Text(text + "Text"));
     }
 }

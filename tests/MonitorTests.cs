@@ -86,9 +86,14 @@ public class MonitorTests : GameTest
         Assert.Contains("「古い鍵」を手に入れた！", Play.DialogText("Dialog_01"));
         Play.DialogOk("Dialog_01", 6);
 
-        // The present's key is kept in the gallery's items.
+        // The present's key is kept in the gallery's items, with its description.
         Play.Tap(Play.Menu + "Button02", 2);
         Play.Tap("MainMenu/SABOT_OS/GallerySystem/SelectContentsUI/panel/Button02", 2);
-        Assert.Equal("古い鍵", Play.Text("MainMenu/SABOT_OS/GallerySystem/ItemPanelUI/ItemList/panel/ListPanel00/Item_item1_ID_0001/Title/Text"));
+        string key = "MainMenu/SABOT_OS/GallerySystem/ItemPanelUI/ItemList/panel/ListPanel00/Item_item1_ID_0001";
+        Assert.Equal("古い鍵", Play.Text(key + "/Title/Text"));
+        Play.Tap(key, 2);
+        Assert.Contains("どこかの扉の鍵。", Play.DialogText("Dialog_01"));
+        Play.DialogOk("Dialog_01");
+        Assert.False(Play.Shown(Play.Dialog + "Dialog_01"));
     }
 }
