@@ -89,6 +89,14 @@ public class AdventureSystem : Singleton<AdventureSystem>
     public void OnTapMenu()
     {
         Singleton<BackLogManager>.Ins.SetDisp(true);
+        // 開いている間は戻るボタンで閉じる
+        Singleton<CornerButton>.Ins.SetAction(CloseBackLog, null);
+    }
+
+    private void CloseBackLog()
+    {
+        Singleton<BackLogManager>.Ins.SetDisp(false);
+        Singleton<CornerButton>.Ins.SetAction(null, OnTapMenu);
     }
 
     // ---------------------------------------------------

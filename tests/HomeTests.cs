@@ -47,7 +47,12 @@ public class HomeTests : GameTest
         string log = Play.Text("Common/UI/BackLog/TextArea/Text");
         Assert.Contains("公園", log);
         Assert.Contains("鳩がたくさんいる。", log);
-        Play.Tap("Common/UI/BackLog/CloseBtn");
+        // The back key closes it, and it opens again with each line once.
+        Play.Back();
+        Assert.False(Play.Shown("Common/UI/BackLog/TextArea"));
+        Play.Tap("Common/UI/Btn_Corner/Btn_Log");
+        Assert.Equal(log, Play.Text("Common/UI/BackLog/TextArea/Text"));
+        Play.Tap("Common/UI/Btn_Corner/Btn_Back");
         Assert.False(Play.Shown("Common/UI/BackLog/TextArea"));
     }
 }

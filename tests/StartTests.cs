@@ -78,5 +78,11 @@ public class StartTests : GameTest
         try { Play.Tap(o + "Buttons/OptionBtn_toiawase"); }
         finally { Console.SetOut(console); }
         Assert.Contains("[OpenURL] http://localhost/contact", output.ToString());
+
+        // The back key leaves the options for the title start, not the game.
+        Play.Back(2);
+        Assert.False(EngineLoop.QuitRequested);
+        Assert.False(Play.Shown(o + "Buttons"));
+        Assert.Equal("TitleStartDefault", HostInput.Find("Title/Canvas/TitleStart").GetComponent<Animator>().CurrentStateName());
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Animator without an animation system. Parameters are kept; a state
 // that is played reports itself current and finished at once, so code that waits on it goes on. A table may give
-// an Animator its first state (state=Name), its transitions (transitions=Trigger>State|State>Next|...: a trigger
-// moves to a state; a state moves on to the next one a frame after it is entered, as when its clip ends), the
+// an Animator its first state (state=Name), the other states that the code plays (states=A|B|...), its transitions
+// (transitions=Trigger>State|State>Next|...: a trigger moves to a state; a state moves on to the next one a frame after it is entered, as when its clip ends), the
 // animation events its states raise on entry (events=State>Method|..., sent to the object's components) and the
 // StateMachineBehaviours of its states (behaviours=State>Type|...). Not Unity's code.
 using System;
@@ -102,6 +102,8 @@ namespace UnityEngine
 
         /// <summary>The state the controller starts in.</summary>
         [SerializeField] internal string state = "";
+        /// <summary>The controller's other states, that only the code plays (by name or hash).</summary>
+        [SerializeField] internal string[] states = new string[0];
         /// <summary>Trigger>State pairs: a trigger that moves the controller to a state.</summary>
         [SerializeField] internal string[] transitions = new string[0];
         /// <summary>The controller's layer names by index (a state's full path is layer.state); "Base Layer" when not given.</summary>
@@ -163,7 +165,7 @@ namespace UnityEngine
             if (!m_NamesKnown)
             {
                 m_NamesKnown = true;
-                var names = new HashSet<string> { state };
+                var names = new HashSet<string>(states) { state };
                 foreach (string pair in transitions.Concat(events).Concat(behaviours))
                     foreach (string part in pair.Split('>')) names.Add(part);
                 foreach (string layer in layers.DefaultIfEmpty("Base Layer"))
