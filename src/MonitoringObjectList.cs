@@ -5,6 +5,7 @@ using System.Collections.Generic;
 /// Holds the rows that decide when each room prefab is shown or removed, read from the object sheet
 /// and the etc sheet of the current character.
 /// </summary>
+[DefaultExecutionOrder(-1)] // RoomObject の Start より先にテーブルを読む
 public class MonitoringObjectList : Singleton<MonitoringObjectList>
 {
 	public enum ItemType

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The monitoring room: his lines and topics, and a gift from the adventure shop.</summary>
+/// <summary>The monitoring room: its props, his lines and topics, and a gift from the adventure shop.</summary>
 public class MonitorTests : GameTest
 {
     [Fact]
@@ -12,6 +12,8 @@ public class MonitorTests : GameTest
         Assert.Equal(TopicMan.TopicState.NotGet, Singleton<TopicMan>.Ins.GetTopicState("wh1_0001"));
 
         string dialog = Play.TakeMutteredTopic();
+        // The always-shown prop stands in the room from the first look.
+        Assert.True(Play.Shown("Monitoring/g_memo01"));
 
         Assert.Contains("「天気の話」の話題を手に入れた！", dialog);
         Assert.NotEqual(TopicMan.TopicState.NotGet, Singleton<TopicMan>.Ins.GetTopicState("wh1_0001"));

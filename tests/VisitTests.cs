@@ -13,6 +13,10 @@ public class VisitTests : GameTest
         Assert.Equal(VisitTableMan.VisitState.Completed, Singleton<VisitTableMan>.Ins.VisitFlags["vi1_0001"]);
         Assert.True(SaveDataManager.I.GetSaveData<Save.GalleryData>().GetCharacterInfo().VisitFlag["vi1_0001"]);
         Assert.False(HostInput.Find(Play.Menu + "Button08").GetComponent<UnityEngine.UI.Button>().interactable);
+        // His greeting sets a player flag, which opens the coffee beans in the general shop.
+        Assert.True(Singleton<PlayerMan>.Ins.PlayerFlags["pl1_0001"]);
+        Play.Tap(Play.Menu + "Button05", 2);
+        Assert.Contains("item1_ID_1002", Singleton<AdventureMan>.Ins.SelectShopList);
     }
 
     [Fact]

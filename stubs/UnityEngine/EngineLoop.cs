@@ -75,11 +75,18 @@ namespace UnityEngine
             Time.Advance();
         }
 
+        static int ExecutionOrder(MonoBehaviour mb)
+        {
+            var attribute = (DefaultExecutionOrder)Attribute.GetCustomAttribute(mb.GetType(), typeof(DefaultExecutionOrder));
+            return attribute == null ? 0 : attribute.order;
+        }
+
         static void RunPendingStarts()
         {
             while (s_PendingStart.Count > 0)
             {
-                MonoBehaviour[] batch = s_PendingStart.ToArray();
+                // Start runs in script execution order (DefaultExecutionOrder), then in the order the components came.
+                MonoBehaviour[] batch = s_PendingStart.OrderBy(ExecutionOrder).ToArray();
                 s_PendingStart.Clear();
                 foreach (MonoBehaviour mb in batch)
                 {
