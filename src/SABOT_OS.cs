@@ -67,6 +67,8 @@ public class SABOT_OS : Singleton<SABOT_OS>
         _RequestState = null;
         CurrentState = first;
         ChangeWallPaper(Singleton<MainSystem>.Ins.TimeZoneNow);
+        // 自室BGM（ほかのシーンは始まるときに全BGMを止める）
+        SoundMan.RequestBGM((int)Singleton<MainSystem>.Ins.GetMyRoomBGM());
         // 最初の画面のほかは閉じておく
         foreach (State state in new[] { State.MainMenu, State.AdvMap, State.Messenger, State.Gallery, State.Shop, State.Gift })
         {

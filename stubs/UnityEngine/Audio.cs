@@ -109,6 +109,13 @@ namespace UnityEngine.Audio
     public class AudioMixerGroup : Object
     {
         public AudioMixer audioMixer { get; set; }
+
+        /// <summary>The group's level, from the mixer's exposed parameter "(name)Volume": in dB, or "muted" at -80 dB.</summary>
+        public string Level()
+        {
+            if (audioMixer == null || !audioMixer.GetFloat(name + "Volume", out float db)) return name;
+            return db <= -80f ? name + " muted" : name + " " + db.ToString("0.#", System.Globalization.CultureInfo.InvariantCulture) + " dB";
+        }
     }
 
     public class AudioMixerSnapshot : Object
@@ -119,6 +126,12 @@ namespace UnityEngine.Audio
     public class AudioMixer : Object
     {
         readonly Dictionary<string, float> m_Values = new Dictionary<string, float>();
+        readonly Dictionary<string, AudioMixerGroup> m_Groups = new Dictionary<string, AudioMixerGroup>();
+        internal AudioMixerGroup Group(string groupName)
+        {
+            if (!m_Groups.TryGetValue(groupName, out AudioMixerGroup g)) m_Groups[groupName] = g = new AudioMixerGroup { name = groupName, audioMixer = this };
+            return g;
+        }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
         public bool SetFloat(string name, float value) { m_Values[name] = value; return true; }
         public bool GetFloat(string name, out float value) { return m_Values.TryGetValue(name, out value); }

@@ -103,6 +103,7 @@ namespace UnityEngine
                 else if (c is InputField f) sb.Append(" [input \"").Append(f.text).Append("\"]");
                 else if (c is Toggle tg) sb.Append(tg.isOn ? " [on]" : " [off]");
                 else if (c is Selectable s && !s.IsInteractable()) sb.Append(" [disabled]");
+                else if (c is AudioSource au && au.isPlaying) sb.Append(" <").Append(au.clip.name).Append(au.outputAudioMixerGroup != null ? ", " + au.outputAudioMixerGroup.Level() : "").Append('>');
                 else if (c is Animator a && a.CurrentStateName().Length > 0) sb.Append(" {").Append(a.CurrentStateName()).Append('}');
             }
             sb.AppendLine();

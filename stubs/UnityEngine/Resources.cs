@@ -56,6 +56,11 @@ namespace UnityEngine
             {
                 result = new TextAsset(File.ReadAllBytes(text)) { name = Path.GetFileName(path) };
             }
+            else if (systemTypeInstance == typeof(Audio.AudioMixerGroup) && path.Contains("/"))
+            {
+                // A mixer's group: the mixer's path, then the group's name.
+                result = Load<Audio.AudioMixer>(path.Substring(0, path.LastIndexOf('/'))).Group(Path.GetFileName(path));
+            }
             else if (IsArt(systemTypeInstance))
             {
                 result = Placeholder(systemTypeInstance, Path.GetFileName(path));
