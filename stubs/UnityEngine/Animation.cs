@@ -2,8 +2,9 @@
 // that is played reports itself current and finished at once, so code that waits on it goes on. A table may give
 // an Animator its first state (state=Name), the other states that the code plays (states=A|B|...), its transitions
 // (transitions=Trigger>State|State>Next|...: a trigger moves to a state; a state moves on to the next one a frame
-// after it is entered, as when its clip ends), the animation events its states raise on entry (events=State>Method|..., sent to the object's components) and the
-// StateMachineBehaviours of its states (behaviours=State>Type|...). Not Unity's code.
+// after it is entered, as when its clip ends), the animation events its states raise on entry (events=State>Method|...,
+// sent to the object's components) and the StateMachineBehaviours of its states (behaviours=State>Type|...). Not
+// Unity's code.
 using System;
 using System.Collections.Generic;
 using System.Linq;
