@@ -37,6 +37,10 @@ public class VisitTests : GameTest
         Assert.Equal("メニュー|ログ|設定|面会をやめる", Play.DialogText("Dialog_53"));
         Play.Back(2);
         Assert.False(Play.Shown(Play.Dialog + "Dialog_53"));
+        // The key that opens the menu again is not also taken by the menu as it opens.
+        Play.Back(2);
+        Assert.True(Play.Shown(Play.Dialog + "Dialog_53"));
+        Play.Back(2);
         Play.Tap(Text + "pre_arrow", 2);
         Play.Tap(Text + "pre_arrow", 2);
         string choice = Text + (Play.Text(Text + "pre_txt_select/bg_select00/Text_select") == "ちょっと緊張するね" ? "pre_txt_select/bg_select00" : "pre_txt_select/bg_select01");

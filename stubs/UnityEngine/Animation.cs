@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Animator without an animation system. Parameters are kept; a state
-// that is played reports itself current and finished at once, so code that waits on it goes on. A table may give
+// that is played reports itself current at once and finished from the next frame, so code that waits on it goes on. A table may give
 // an Animator its first state (state=Name), the other states that the code plays (states=A|B|...), its transitions
 // (transitions=Trigger>State|State>Next|...: a trigger moves to a state; a state moves on to the next one a frame
 // after it is entered, as when its clip ends), the animation events its states raise on entry (events=State>Method|...,
@@ -34,7 +34,8 @@ namespace UnityEngine
         public int shortNameHash { get { return Unnamed ? int.Parse(m_Name.Substring(1)) : Animator.StringToHash(m_Name ?? ""); } }
         [Obsolete] public int nameHash { get { return fullPathHash; } }
         public int tagHash { get { return 0; } }
-        /// <summary>A clip lasts a second and is finished at once: 1 when entered, then one more a second of play.</summary>
+        /// <summary>A clip lasts a second and is finished from the frame after it is entered: 0 on that frame, then 1, and
+        /// one more a second of play.</summary>
         public float normalizedTime { get { return 1f + m_Elapsed; } }
         public float length { get { return 1f; } }
         public float speed { get { return 1f; } }
@@ -287,7 +288,9 @@ namespace UnityEngine
         {
             AnimatorStateInfo info = Info(CurrentStateName(layerIndex));
             if (layerIndex >= 0 && layerIndex < layers.Length) info.m_Layer = layers[layerIndex];
-            if (m_LayerStart.TryGetValue(layerIndex, out float start)) info.m_Elapsed = (Time.time - start) * speed;
+            // On the frame it is entered a state has not played yet (as a clip's first frame), so a key press that
+            // opens a dialog is not also taken by the opened dialog.
+            if (m_LayerStart.TryGetValue(layerIndex, out float start)) info.m_Elapsed = Time.time == start ? -1f : (Time.time - start) * speed;
             return info;
         }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
