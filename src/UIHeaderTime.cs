@@ -8,6 +8,16 @@ public class UIHeaderTime : UIMonoBehaviour
 {
 	private static readonly string[] _ZoneNames = { "朝", "昼", "夜" };
 
+	private Text _Text;
+	private Animator _Anim;
+
+	/// <summary>
+	/// 子の Text（非表示のままでも引けるよう、初めて使うときに取る）
+	/// </summary>
+	private Text ZoneText { get { return _Text ?? (_Text = this.GetDeepChildComponent<Text>("Text")); } }
+
+	private Animator Anim { get { return _Anim ?? (_Anim = GetComponent<Animator>()); } }
+
 	public void Open()
 	{
 		gameObject.SetActive(true);
@@ -25,10 +35,9 @@ public class UIHeaderTime : UIMonoBehaviour
 	public void ChangeAnim()
 	{
 		Refresh();
-		Animator anim = GetComponent<Animator>();
-		if (anim != null)
+		if (Anim != null)
 		{
-			anim.Play(Singleton<MainSystem>.Ins.TimeZoneNow.ToString(), 0, 0f);
+			Anim.Play(Singleton<MainSystem>.Ins.TimeZoneNow.ToString(), 0, 0f);
 		}
 	}
 
@@ -42,16 +51,14 @@ public class UIHeaderTime : UIMonoBehaviour
 
 	private void Refresh()
 	{
-		Text text = this.GetDeepChildComponent<Text>("Text");
 		int zone = (int)Singleton<MainSystem>.Ins.TimeZoneNow;
-		if (text != null && zone < _ZoneNames.Length)
+		if (ZoneText != null && zone < _ZoneNames.Length)
 		{
-			text.text = _ZoneNames[zone];
+			ZoneText.text = _ZoneNames[zone];
 		}
-		Animator anim = GetComponent<Animator>();
-		if (anim != null)
+		if (Anim != null)
 		{
-			anim.Play(Singleton<MainSystem>.Ins.TimeZoneNow.ToString(), 0);
+			Anim.Play(Singleton<MainSystem>.Ins.TimeZoneNow.ToString(), 0);
 		}
 	}
 }
