@@ -22,10 +22,7 @@ public class HomeTests : GameTest
         Assert.Equal(MainSystem.TimeZone.Night, SaveDataManager.I.GetSaveData<Save.Scenario>().TimeZone);
 
         EngineLoop.Reset();
-        Play.Boot();
-        Play.Wait(10);
-        Play.Tap("Title/Canvas/TitleStart/UI/ButtonStart");
-        Play.Tap("Title/Canvas/CharaSelect/UI/ButtonContinue", 5);
+        Play.Continue();
         Assert.Equal(MainSystem.TimeZone.Night, Singleton<MainSystem>.Ins.TimeZoneNow);
     }
 
@@ -40,9 +37,7 @@ public class HomeTests : GameTest
     public void TheBackLogShowsTheLinesOfTheOuting()
     {
         Play.ContinueToHome(SaveDir);
-        Play.Tap(Play.Menu + "Button05", 2);
-        Play.Tap("MainMenu/SABOT_OS/MapSystem/Content/Btn_MapIcon02");
-        Play.Tap("MainMenu/SABOT_OS/MapSystem/MapDialog/panel/ButtonSet_0/DialogButton0_OK", 4);
+        Play.ToPark();
         Play.Tap("Common/UI/Btn_Corner/Btn_Log");
         string log = Play.Text("Common/UI/BackLog/TextArea/Text");
         Assert.Contains("公園", log);

@@ -164,9 +164,24 @@ public static class Play
     public static void ContinueToHome(string saveDir)
     {
         UseHomeSave(saveDir);
+        Continue();
+    }
+
+    /// <summary>Boot on the save in place and Continue.</summary>
+    public static void Continue()
+    {
         Boot();
         Wait(10);
         Tap("Title/Canvas/TitleStart/UI/ButtonStart");
         Tap("Title/Canvas/CharaSelect/UI/ButtonContinue", 5);
+    }
+
+    /// <summary>From the home screen or the map, an outing to the park.</summary>
+    public static void ToPark()
+    {
+        string map = "MainMenu/SABOT_OS/MapSystem/";
+        if (!Shown(map + "Content")) Tap(Menu + "Button05", 2);
+        Tap(map + "Content/Btn_MapIcon02");
+        Tap(map + "MapDialog/panel/ButtonSet_0/DialogButton0_OK", 4);
     }
 }

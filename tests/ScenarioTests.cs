@@ -28,20 +28,10 @@ public class ScenarioTests : GameTest
         Assert.True(Back());
     }
 
-    static void Park()
-    {
-        if (!Play.Shown(Map + "Content")) Play.Tap(Play.Menu + "Button05", 2);
-        Play.Tap(Map + "Content/Btn_MapIcon02");
-        Play.Tap(Map + "MapDialog/panel/ButtonSet_0/DialogButton0_OK", 4);
-    }
-
     static void Restart()
     {
         EngineLoop.Reset();
-        Play.Boot();
-        Play.Wait(10);
-        Play.Tap("Title/Canvas/TitleStart/UI/ButtonStart");
-        Play.Tap("Title/Canvas/CharaSelect/UI/ButtonContinue", 5);
+        Play.Continue();
     }
 
     [Fact]
@@ -53,7 +43,7 @@ public class ScenarioTests : GameTest
         // The next morning brings a present, then the park holds the scenario's meeting.
         Play.PassTime();
         ReadOn();
-        Park();
+        Play.ToPark();
         Assert.Equal("また公園で会えたね。", Line());
         ReadOn();
         Assert.Equal("ev1_0150", Singleton<ScenarioMan>.Ins.ReserveAutoEventData.ID);
@@ -66,7 +56,7 @@ public class ScenarioTests : GameTest
         Play.PassTime();
         ReadOn();
 
-        Park();
+        Play.ToPark();
         Assert.Equal("この公園、好きなんだ。", Line());
         ReadOn();
         Assert.Equal("ev1_0190", Singleton<ScenarioMan>.Ins.InProgressID);
