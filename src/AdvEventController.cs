@@ -552,13 +552,13 @@ public partial class AdvEventController : MonoBehaviour
             _ExecFinished = () =>
             {
                 // At this point _ProgressIndex was already incremented by ExecuteEndCheck. The
-                // scan stops on the first BranchLoopEnd row, which executes next. The loop has no
-                // bound, so a missing end row runs past the list.
+                // scan stops on the first BranchLoopEnd row, and the row after it executes next.
+                // The loop has no bound, so a missing end row runs past the list.
                 for (int i = _ProgressIndex; true; ++i)
                 {
                     if (Singleton<AdventureEventMan>.Ins.EventCommandList[i].Command == AdventureEventMan.EventCommand.BranchLoopEnd)
                     {
-                        _ProgressIndex = i;
+                        _ProgressIndex = i + 1;
                         break;
                     }
                 }
