@@ -778,6 +778,7 @@ public class AdventureMan : InitSingleton<AdventureMan>
             NewAreaList.AddUnique(area);
             svs.NewAreaList.AddUnique(area);
             AreaVisitNum[(int)area]++;
+            svs.AreaVisitNumArray[(int)area]++;
         }
         svs.AreaVisitNumArray[(int)area]++;
         SaveDataManager.I.SetSaveData<Save.Scenario>(svs);

@@ -20,6 +20,8 @@ public class AdventureTests : GameTest
     {
         Play.ContinueToHome(SaveDir);
         int visits = Singleton<AdventureMan>.Ins.AreaVisitNum[(int)AdventureMan.Area.Park];
+        // The opening's park visit is still counted after the restart.
+        Assert.Equal(1, visits);
         string map = "MainMenu/SABOT_OS/MapSystem/";
         // 自室 leads back home and takes no time.
         Play.Tap(Play.Menu + "Button05", 2);
