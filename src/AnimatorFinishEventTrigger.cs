@@ -24,9 +24,12 @@ public class AnimatorFinishEventTrigger : MonoBehaviour
             evt.stringParameter = ac.name;
             evt.time = ac.length;
 
-            // Events are added to the shared clip assets on each Awake, so several instances or
-            // re-creations add duplicates and the callback can fire more than once.
-            ac.AddEvent(evt);
+            // Events are added to the shared clip assets, so an event already present from another
+            // instance or an earlier creation is not added again.
+            if (!Array.Exists(ac.events, e => e.functionName == evt.functionName && e.stringParameter == evt.stringParameter))
+            {
+                ac.AddEvent(evt);
+            }
         }
     }
 
