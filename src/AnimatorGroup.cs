@@ -534,6 +534,7 @@ public class AnimatorGroup : MonoBehaviour
 				continue;
 			}
 
+			SetCurrentMotionName( string.Empty, (Layer)i );
 			Play( playdata[i].Key, i, playdata[i].Value );
 		}
 	}
