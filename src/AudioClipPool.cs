@@ -78,7 +78,7 @@ public class AudioClipPool : Singleton<AudioClipPool>
 	/// <param name="seName"></param>
 	private void LoadAndCacheSE(string seName)
 	{
-		if (IsExistSE(seName))
+		if (IsExistSE(seName.Substring(seName.LastIndexOf('/') + 1)))
 		{
 			return;
 		}
