@@ -386,7 +386,7 @@ public class DreamMenuCtrl : UIMonoBehaviour
                 ++clearedNum;
 
         // 全クリ以外はパターンが違うため、分ける
-        if (clearedNum == 1)
+        if (clearedNum == tmpList.Length)
         {
             // The image key is "item_ID_" plus the last four characters of the item ID, so an ID
             // ending in "0042" gives "item_ID_0042".
