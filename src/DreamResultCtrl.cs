@@ -227,8 +227,10 @@ public class DreamResultCtrl : UIMonoBehaviour
 				_textLine = 0;
 			}
 			SetText();
-			// Called on every line entry, not only the first.
-			FadeManager.setWhiteIn(1.5f, false);
+			// Called only on the first line entry, not on reloads.
+			if(pre != State.Special){
+				FadeManager.setWhiteIn(1.5f, false);
+			}
 		};
 		Action proc = ()=>
 		{
