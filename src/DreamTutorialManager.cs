@@ -87,10 +87,12 @@ public class DreamTutorialManager : InitSingleton<DreamTutorialManager>
 
 
     /// <summary>
-    /// Reloads both tables, adding rows to the ones already loaded without clearing them first.
+    /// Reloads both tables, replacing the rows already loaded.
     /// </summary>
     public void ExcelInit()
     {
+        _textDateList.Clear();
+        _collDateList.Clear();
         LoadTextData();
         LoadCollData();
     }
