@@ -72,6 +72,7 @@ public class GameTimer
             // In loop mode the reset runs before returning, so the caller still gets true, but
             // IsTimeUp() is already false afterwards, and the overshoot past the limit is dropped.
             ResetTime();
+            return true;
         }
 
         // リミットしたか
