@@ -100,6 +100,8 @@ public class InGameInitializer : Singleton<InGameInitializer>
             yield return null;
         }
         
+        _Rate = 1;
+
         Debug.Log("[InGameInitializer][9]EndCorutine");
     }
 
