@@ -59,15 +59,20 @@ namespace Lock
                     if (pick == null) pick = this._stays.Find(x => x.Id == 0);
                     if (pick == null) pick = this._moves.Find(x => x.Id == 0);
                     if (pick == null) return;
+                    this._begins.Remove(pick);
+                    this._stays.Remove(pick);
+                    this._moves.Remove(pick);
                     // cancel, end
                     if (Input.GetMouseButton(1))
                     {
                         // 右クリックの場合
                         pick.State = Touch.STATE.CANCEL;
+                        this._cancels.Add(pick);
                     }
                     else
                     {
                         pick.State = Touch.STATE.END;
+                        this._ends.Add(pick);
                     }
                 }
                 #endregion
