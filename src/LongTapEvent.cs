@@ -93,7 +93,7 @@ public class LongTapEvent : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
     {
         EventPointerExit.Invoke();
         // Leaving the control counts as a release, so the up or end event still fires.
-        OnPointerUp(eventData);
+        if (_isTap) OnPointerUp(eventData);
         // Clearing pointerPress stops the EventSystem sending a second pointer-up on the real
         // release.
         eventData.pointerPress = null;
