@@ -395,7 +395,7 @@ public class MainSystem : InitSingleton<MainSystem>
             EPSeparate1 NowEPNo = (EPSeparate1)Enum.Parse(typeof(EPSeparate1), sceneName); // エピソードの番号とシナリオ番号を紐付け
             // EP3 takes two enum slots, so numbers from 4 up are shifted by one. For example, "04"
             // parses to 4 (EP3_2) and becomes 5 (EP4).
-            if(NowEPNo >= EPSeparate1.EP4) {
+            if(NowEPNo >= EPSeparate1.EP3_2) {
                 NowEPNo += 1;
             }
             return (int)NowEPNo;
@@ -459,7 +459,8 @@ public class MainSystem : InitSingleton<MainSystem>
                 EPSeparate1 eps1 = (EPSeparate1)EPNowNo;
                 // Takes the third character of the enum name. For example, EP3_1 gives "3" and EP5
                 // gives "5".
-                ret = eps1.ToString().Substring(2, 1);
+                string epName = eps1.ToString();
+                ret = epName.Length > 2 ? epName.Substring(2, 1) : string.Empty;
 
                 break;
             default:
@@ -903,10 +904,10 @@ public class MainSystem : InitSingleton<MainSystem>
         bool ret = true;
         switch(type) {
             case Persona2Type.Truth:
-                ret = ret && Accum.Pers3Kan[0] >= Accum.Pers3Kan[1];
+                ret = ret && Accum.Pers2Type[0] >= Accum.Pers2Type[1];
                 break;
             case Persona2Type.Romance:
-                ret = ret && Accum.Pers3Kan[1] >= Accum.Pers3Kan[0];
+                ret = ret && Accum.Pers2Type[1] >= Accum.Pers2Type[0];
                 break;
             default:
                 ret = false;
