@@ -439,6 +439,7 @@ public class MessageEventController : MonoBehaviour
             return;
 
         CurrentData = TopicTextMan.Ins.TextCommandList[ProgressIndex];
+        var row = CurrentData;
 
         switch (CurrentData.Command)
         {
@@ -480,8 +481,10 @@ public class MessageEventController : MonoBehaviour
 
         // The stat and flag gains of the line are applied after its command has been set up.
         // Branch commands reload inside their setup, and so also apply the gains of the line they
-        // land on.
-        AddStoredInfomation(CurrentData);
+        // land on. Select branches and a loop being left apply their own gains in their setup.
+        if (row.Command != TopicTextMan.TextCommand.SelectBranch && row.Command != TopicTextMan.TextCommand.BranchFixed
+            && !(row.Command == TopicTextMan.TextCommand.BranchLoop && !IsIntoBranchLoop))
+            AddStoredInfomation(row);
         // IsFirst is true only for the first line run after Run or a resume from the start, which
         // gives that line a zero reply delay.
         IsFirst = false;
@@ -650,7 +653,7 @@ public class MessageEventController : MonoBehaviour
             CheckPassedFlag();
         }
         // Once every target of the loop has appeared in PassedID, the loop is left. ProgressIndex
-        // is moved to the next BranchLoopEnd at or after this row.
+        // is moved to the row after the next BranchLoopEnd at or after this row.
         if (IsAllPassed())
         {
             AddStoredInfomation(CurrentData);
@@ -661,7 +664,7 @@ public class MessageEventController : MonoBehaviour
             };
             _Func = () =>
             {
-                ProgressIndex = GetNextLoopEnd(ProgressIndex);
+                ProgressIndex = GetNextLoopEnd(ProgressIndex) + 1;
             };
             return;
         }
