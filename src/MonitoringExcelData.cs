@@ -472,7 +472,7 @@ public class MonitoringExcelData : InitSingleton<MonitoringExcelData>
 
     public string GetMotionSetPath()
     {
-        return MonitoringBasePath + MotionSetPath1;
+        return MonitoringBasePath + (Singleton<MainSystem>.Ins.CharacterNoNow == 0 ? MotionSetPath1 : MotionSetPath2);
     }
 
     private string GetTextDataPath(TextType texttype)
@@ -1044,8 +1044,8 @@ public class MonitoringExcelData : InitSingleton<MonitoringExcelData>
         // "ev1_03". The InProgressID must be at least 2 characters long.
         string episodePrefix = Singleton<ScenarioMan>.Ins.InProgressID.Substring(0, Singleton<ScenarioMan>.Ins.InProgressID.Length - 2);
 
-        // Table IDs that are null for an unused time slot may be added here. GetMotionManageTable
-        // then finds no table for them, and reading its MotionSetTable will throw.
+        // Table IDs that are null for an unused time slot may be added here. GetKmsListFormTkmList
+        // then skips them.
         foreach (var t in _EPMotionTableList.Where(t => t.BeginScenarioID.StartsWith(episodePrefix)))
         {
             TKMIDList.AddUnique(t.MorningTableID);
@@ -1065,6 +1065,10 @@ public class MonitoringExcelData : InitSingleton<MonitoringExcelData>
         List<string> KmsIDList = new List<string>();
         foreach (string s in tkmList)
         {
+            if (!s.HasValue())
+            {
+                continue;
+            }
             MonitoringExcelData.MotionManageTable mt = GetMotionManageTable(s);
             foreach (MotionSetInTable set in mt.MotionSetTable)
             {
