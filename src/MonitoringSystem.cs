@@ -514,7 +514,7 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
         if (startindex < 0)
         {
             // 何も積まれていなければ
-            startindex = 0;
+            startindex = CurrentTimeZoneTable.MotionSetTable.Count - 1;
         }
 
         // Filling runs while the count is at most StackMotionSetNum, so the queue ends up with
