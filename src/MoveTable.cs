@@ -50,9 +50,8 @@ public class MoveTable : Singleton<MoveTable>
         TempList.Add(new List<int>() { 0, 8, 9});
         TempList.Add(new List<int>() { 7, 9});
         TempList.Add(new List<int>() { 7, 8 });
-        // Entry 10 points to 14, which has no entry of its own, so expanding 14 throws an index
-        // error.
-        TempList.Add(new List<int>() { 14 });
+        // Entry 10 leads back to 13, the viewpoint it is entered from.
+        TempList.Add(new List<int>() { 13 });
         // Viewpoint 11 has no exits, so no route ever leaves it.
         TempList.Add(new List<int>());
         TempList.Add(new List<int>() { 0, 13 });
