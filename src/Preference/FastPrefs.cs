@@ -403,7 +403,7 @@ namespace Preference
 		//指定の文字から始まる文字列を消す
 		public int DeleteKeyStartsWith(string key)
 		{
-			var keys = GetMatchesKeys(key + ".*");
+			var keys = GetMatchesKeys("^" + key + ".*");
 			int count = keys.Length;
 
 			foreach (var k in keys)
@@ -428,7 +428,7 @@ namespace Preference
 		//指定の文字で終わる文字列を消す
 		public int DeleteKeyEndsWith(string key)
 		{
-			var keys = GetMatchesKeys(".*" + key);
+			var keys = GetMatchesKeys(".*" + key + "$");
 			int count = keys.Length;
 
 			foreach (var k in keys)
