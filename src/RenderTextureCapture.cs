@@ -57,6 +57,7 @@ public class RenderTextureCapture : MonoBehaviour {
 		DestroyImmediate(tex);
 		var timekey = DateTime.Now.ToString("MMdd_hhmm_ssfffff");
 		Debug.Log("timekey = " + timekey);
+		Directory.CreateDirectory(Application.dataPath + "/Capture");
 		File.WriteAllBytes(Application.dataPath + "/Capture/SavedScreen_" + timekey + ".png", bytes);
 	}
 }
