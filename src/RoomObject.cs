@@ -96,7 +96,7 @@ public class RoomObject : Singleton<RoomObject>, ISceneEventHandler, ITimeChange
 
 			string path = PathPrefab + name;
 			var LoadObj = AssetBundleManager.LoadAsset(path);
-			var obj = UnityEngine.Object.Instantiate(LoadObj) as GameObject;
+			var obj = LoadObj == null ? null : UnityEngine.Object.Instantiate(LoadObj) as GameObject;
 			// A failed load still leaves an empty placeholder object registered under the name.
 			if (obj == null)
 			{
