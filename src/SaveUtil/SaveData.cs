@@ -217,6 +217,18 @@ namespace SaveUtil
 			int addData = value << bit;
 			oneData |= addData;
 			CountList[arrayOffset] = oneData;
+			// A counter that crosses bit 31 keeps its upper bits at the bottom of the next element.
+			int rest = bit + COUNT_BIT - MAX_BIT;
+			if (rest > 0)
+			{
+				while (arrayOffset + 1 >= CountList.Count)
+				{
+					CountList.Add(0);
+				}
+				int shift = COUNT_BIT - rest;
+				int highMask = MAX_COUNT >> shift;
+				CountList[arrayOffset + 1] = (CountList[arrayOffset + 1] & ~highMask) | ((value >> shift) & highMask);
+			}
 		}
 		/// <summary>
 		/// カウントを取得する
@@ -236,7 +248,19 @@ namespace SaveUtil
 			// カウントを取り出す
 			int oneData = CountList[arrayOffset];
 			// The mask drops both higher counters and sign bits carried in by the shift.
-			return (oneData >> bit) & MAX_COUNT;
+			int result = (oneData >> bit) & MAX_COUNT;
+			// A counter that crosses bit 31 takes its upper bits from the next element.
+			int rest = bit + COUNT_BIT - MAX_BIT;
+			if (rest > 0)
+			{
+				while (arrayOffset + 1 >= CountList.Count)
+				{
+					CountList.Add(0);
+				}
+				int shift = COUNT_BIT - rest;
+				result = (result & (MAX_COUNT >> rest)) | ((CountList[arrayOffset + 1] & (MAX_COUNT >> shift)) << shift);
+			}
+			return result;
 		}
 	}
 	/// <summary>
