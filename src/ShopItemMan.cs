@@ -430,7 +430,7 @@ public partial class ShopItemMan : InitSingleton<ShopItemMan>
         if (nextEpisode > UIDef.Episode.EP1)
         {
             Data nextData = GetData(nextEpisode + 1);
-            return IsNew(nextData.ID);
+            return nextData != null && IsNew(nextData.ID);
         }
 
         Data data = GetData(UIDef.Episode.EP2);
