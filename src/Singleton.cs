@@ -75,6 +75,8 @@ public class Singleton<T> : UIMonoBehaviour where T : Singleton<T>
 			return;
 		}
 
+		if(_Instance == this) { return; }
+
 		Debug.LogWarning(StringExtensions.Red("[Sigleton]") + "Sigleton が 複製存在していたので" + StringExtensions.Red("削除") + "しました。");
 		// Only this component is destroyed; its GameObject stays.
 		Destroy(this);
