@@ -201,7 +201,10 @@ public abstract class SoundControllerBase : MonoBehaviour, INonPause
             }
             return;
         }
-        _IsSetCustomClip = false;
+        if (data.command == SoundMan.Command.Play)
+        {
+            _IsSetCustomClip = false;
+        }
         if (customclip != null)
         {
             Source.clip = customclip;
@@ -495,6 +498,11 @@ public abstract class SoundControllerBase : MonoBehaviour, INonPause
                     _VolEndFunc();
                     _VolEndFunc = null;
                 }
+            }
+            if (_PlayEndFunc != null)
+            {
+                _PlayEndFunc();
+                _PlayEndFunc = null;
             }
             // Runs on every leave of Stop, before End resets the source.
             RequestNextVoice();
