@@ -173,7 +173,7 @@ public static class SoundDefine {
         SE_GLASS_CONCON = 99,             //SE_グラスこんこん
         SE_GLASS_TONTON = 100,             //SE_グラストントン
         SE_GLASS_RUB = 101,
-        SE_CLOTH = 104,    //SE_布系
+        SE_CLOTH = 102,    //SE_布系
         SE_STANDUP = 103,    //SE_立ち上がる
         SE_STOMACHSOUND = 104,    //SE_お腹の音
 
