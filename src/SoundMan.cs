@@ -842,6 +842,10 @@ public class SoundMan : Singleton<SoundMan>, INonPause
 			}
 			control.SetData (source);
 		}
+		if (CreateWaveCoroutine != null) {
+			StopCoroutine (CreateWaveCoroutine);
+			CreateWaveCoroutine = null;
+		}
 		SplitBGMCommandData = null;
 	}
 	#endregion
