@@ -21,7 +21,7 @@ public class SpriteLoader
         for (i = 0; i < end; i++)
         {
 			Debug.Log("Add : " + asset[i]);
-            m_dic.Add(asset[i].name, asset[i] as Sprite);
+            m_dic[asset[i].name] = asset[i] as Sprite;
         }
 
         return end;
