@@ -147,6 +147,7 @@ public class TelephoneEventMan : Singleton <TelephoneEventMan>
 				// the column after SoundBGMID.
 				setDat.GeneralTime    = Utility.ParseFloat(dat[idx += 2]);
 				setDat.SoundBGMID     = Utility.ParseInt(dat[idx += 2]);
+				++idx;
 				setDat.SoundSEID      = Utility.ParseInt(dat[idx++]);
 
 				var voiceValue        = new List<string>();
