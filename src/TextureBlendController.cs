@@ -109,7 +109,7 @@ public class TextureBlendController : MonoBehaviour
         float first = -1;
         int firstIdx = -1;
         bool IsFind = false;
-        for (int i = 0; i < rate.Length - 1; ++i)
+        for (int i = 0; i < rate.Length; ++i)
         {
             // A run can't start at the second-to-last slot. A trailing run of -1 is left as it is.
             if (i < rate.Length - 2 && IsFind == false && rate[i + 1] == -1f)
@@ -129,9 +129,9 @@ public class TextureBlendController : MonoBehaviour
                     rate[h] = first + hokan * num;
                 }
 
-                first = -1;
-                firstIdx = -1;
-                IsFind = false;
+                first = rate[i];
+                firstIdx = i;
+                IsFind = i < rate.Length - 2 && rate[i + 1] == -1f;
             }
         }
     }
