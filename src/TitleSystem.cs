@@ -802,9 +802,12 @@ public class TitleSystem : UIMonoBehaviour , ISceneEventHandler
 		{
 			Singleton<MainSystem>.Ins.CharacterNoNow = (int)character  ;
 
-			sys.CharacterNoNow = (int)character ;
-			SaveDataManager.I.SetSaveData( sys );
-			SaveDataManager.I.Save<Save.SystemData>() ;
+			if( sys != null )
+			{
+				sys.CharacterNoNow = (int)character ;
+				SaveDataManager.I.SetSaveData( sys );
+				SaveDataManager.I.Save<Save.SystemData>() ;
+			}
 		}
 	}
 
