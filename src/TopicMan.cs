@@ -313,7 +313,7 @@ public class TopicMan : InitSingleton<TopicMan>
             for (int i = 0; i < SelectList[tabNo].Count; i++)
             {
                 SelectListData data = SelectList[tabNo][i];
-                if (data.IsDeadline)
+                if (data.IsDeadline && SelectList[0].FindIndex(d => d.ID == data.ID) < 0)
                     SelectList[0].Add(data);
             }
         }
