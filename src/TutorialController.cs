@@ -212,12 +212,13 @@ public class TutorialController : UIMonoBehaviour
             _TargetButton.Clear();
 
             // Blank entries in ButtonName are ignored. With no target left, the step finishes at
-            // once, yet ButtonControll still runs after OnOperateOK in this same enter call.
+            // once and ButtonControll is not run in this enter call.
             _TargetButton = TutorialData.ButtonName.Where( name => name.HasValue() ).ToList();
 
             if( _TargetButton.isEmpty() )
             {
                 OnOperateOK();
+                return;
             }
 
             ButtonControll();
