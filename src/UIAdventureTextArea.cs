@@ -355,7 +355,8 @@ public class UIAdventureTextArea : UIMonoBehaviour, IPointerClickHandler, IPoint
             {
 
                 //ロード
-                var l_sc = Instantiate(AssetBundleManager.LoadAsset("Prefabs/Images/NPC/" + _npcId)) as GameObject;
+                var npcPrefab = AssetBundleManager.LoadAsset("Prefabs/Images/NPC/" + _npcId);
+                var l_sc = npcPrefab == null ? null : Instantiate(npcPrefab) as GameObject;
                 _npcObject = l_sc;
 
                 // A failed load leaves _npcObject null and _npcImages from the old portrait, so
@@ -378,6 +379,10 @@ public class UIAdventureTextArea : UIMonoBehaviour, IPointerClickHandler, IPoint
                 //表示が変わったフラグを立てる
                 //モノクロの場合反映が来ないので
                 _npcDirection = AdventureEventMan.NPCDirection.Num;
+            }
+            else
+            {
+                _npcImages = null;
             }
 
         }
