@@ -112,6 +112,8 @@ public class UIDreamGameBonusGauge : UIMonoBehaviour
 		_addValue = value;
 		_isAdd = true;
 		_isUpdate = true;
+		_timer.LimitTime = 2f;
+		_timer.ResetTime();
 		_animator.Play("DreamHypOff", 0, 0f);
 	}
 
