@@ -141,7 +141,7 @@ public class UIMan : Singleton<UIMan>
 
         List<ScenarioMan.ScenarioTableData> dataList = new List<ScenarioMan.ScenarioTableData>();
         // dataList gets one entry per id that matches a scenario table row. An id with no row is
-        // skipped, so dataList can be shorter than areaArray and later indices then shift.
+        // skipped, so dataList can be shorter than areaArray; rows are therefore looked up by id below.
         AddDataList( ref dataList, idArray );
 
         bool isExist = false;
@@ -153,7 +153,11 @@ public class UIMan : Singleton<UIMan>
             {
                 // A running scenario event counts as main only when its table row has IsMustIcon
                 // false; IsSubEvent uses the opposite test on the same row.
-                isExist = dataList[i].IsMustIcon == false;
+                int index = dataList.FindIndex( d => d.EventID == idArray[i] );
+                if( index >= 0 )
+                {
+                    isExist = dataList[index].IsMustIcon == false;
+                }
             }
         }
 
@@ -181,7 +185,11 @@ public class UIMan : Singleton<UIMan>
                 // A scenario event whose row has IsMustIcon true counts as a sub event. If the row
                 // has it false, an earlier true taken from RunningSubEvents is replaced with
                 // false.
-                isExist = dataList[i].IsMustIcon;
+                int index = dataList.FindIndex( d => d.EventID == idArray[i] );
+                if( index >= 0 )
+                {
+                    isExist = dataList[index].IsMustIcon;
+                }
             }
         }
 
