@@ -265,7 +265,7 @@ public class UIMapDyningPanel : UIMonoBehaviour
     }
     private void SetupStateClose_Enter()
     {
-        _Anim.ResetTrigger( "MapDialogClose" );
+        _Anim.SetTrigger( "MapDialogClose" );
     }
     private void SetupStateClose_Update()
     {
