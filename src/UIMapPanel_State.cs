@@ -106,7 +106,7 @@ public partial class UIMapPanel : UIMonoBehaviour
     var state = State.Close;
     System.Action update = () =>
     {
-      _Anim.ResetTrigger("MapDialogClose");
+      _Anim.SetTrigger("MapDialogClose");
     };
     System.Action nextState = () =>
     {
