@@ -102,7 +102,7 @@ public partial class UIMapShopPanel : UIMonoBehaviour
     var state = State.Close;
     System.Action update = () =>
     {
-      _Anim.ResetTrigger("MapDialogClose");
+      _Anim.SetTrigger("MapDialogClose");
     };
     System.Action nextState = () =>
     {
