@@ -96,9 +96,9 @@ public class UIMsgMsgArea : UIMonoBehaviour
 
     public bool IsEmpty()
     {
-        // True only when both variants are blank.
+        // True when the active variant is blank.
         bool isEmpty = _InputAreaButton.GetText() == string.Empty || _InputAreaButton.GetText() == " ";
         bool isEmptyScroll = _InputAreaScrollButton.GetText() == string.Empty || _InputAreaScrollButton.GetText() == " ";
-        return isEmpty && isEmptyScroll;
+        return _InputAreaObj.activeSelf ? isEmpty : isEmptyScroll;
     }
 }
