@@ -187,6 +187,7 @@ public class UIMsgTimeLine : UIMonoBehaviour
         // Each entry goes through AddCurrentLog, so padding counting and trimming also happen
         // during this load.
         ClearTimeLine(ref CurrentNodeList);
+        CurrentLogTopicNum = 0;
         for (int i = 0; i < log.Length; i++)
         {
             AddCurrentLog(log[i]);
