@@ -63,9 +63,9 @@ public class UIToggle : UIMonoBehaviour
 
 	public void OnAndDoAction()
 	{
-		// Setting isOn fires the listener if the value changes, and the action is then called
-		// directly as well, so it can run twice.
-		_Toggle.isOn = true;
+		// The listener is suppressed while switching on, and the action is then called
+		// directly, so it runs once.
+		On();
 		_Action(true);
 	}
 
