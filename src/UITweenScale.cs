@@ -28,7 +28,7 @@ public class UITweenScale : MonoBehaviour
   {   
     // Each tween step calls SetScale by name, so the tween drives sizeDelta width and height, not
     // the transform scale.
-    iTween.ValueTo(gameObject, iTween.Hash("from", WH0, "to", WH1, "IncomingTime", scaleTime, "delay", scaleDelay, "easetype", scaleEaseType, "looptype", sLoop
+    iTween.ValueTo(gameObject, iTween.Hash("from", WH0, "to", WH1, "time", scaleTime, "delay", scaleDelay, "easetype", scaleEaseType, "looptype", sLoop
         , "onupdate", "SetScale"
         ));  
   }
