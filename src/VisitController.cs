@@ -1539,7 +1539,8 @@ public class VisitController : Singleton<VisitController>
         //演出
         if (EFFECTCANVAS_OV == null) { return; }
 
-        _EffectObjectCache = Instantiate(AB.AssetBundleManager.LoadAsset(EffectPath + data.UIID)) as GameObject;
+        var effect = AB.AssetBundleManager.LoadAsset(EffectPath + data.UIID);
+        _EffectObjectCache = effect == null ? null : Instantiate(effect) as GameObject;
 
         if (_EffectObjectCache == null) { return; }
 
@@ -5224,6 +5225,7 @@ public class VisitController : Singleton<VisitController>
         if (number == -1)
         {
             isTrailerPlayEnd = true;
+            _IsCreateCoroutineEnd = true;
             yield break;
         }
 
