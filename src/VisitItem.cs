@@ -53,6 +53,7 @@ public class VisitItem : UIMonoBehaviour
         {
             _NewIcon.enabled = GalleryVisitMan.Ins.IsNew(data.ID);
             _ComingObject.SetActive(false);
+            _Anim.Play("Normal");
             _Button.SetInteractive(true);
             _VisitNameText.text = data.Name;
             _BuyVisitIcon.SetActive(false);
@@ -74,6 +75,7 @@ public class VisitItem : UIMonoBehaviour
                 _FunnyObj.SetActive(data.Trend == VisitTableMan.Trend.Funny);
                 _PureObj.SetActive(data.Trend == VisitTableMan.Trend.Pure);
 
+                _Anim.Play("Normal");
                 _Button.SetInteractive(true);
                 _BuyVisitIcon.SetActive(!isBuy);
                 _BuyIcon.SetActive(false);
