@@ -505,6 +505,11 @@ public class VisitTableMan : InitSingleton<VisitTableMan>
             return;
         }
 
+        foreach (var data in TableDataList)
+        {
+            GalleryVisitMan.Ins.DataList.Remove(data.ID);
+        }
+
         TableDataList.Clear();
         TableDataListIdx.Clear();
         VisitFlags.Clear();
