@@ -390,6 +390,7 @@ public class VisitationMessageController : MonoBehaviour
 			}
             // Log entries carry the text after replacement, not the raw script text.
             if(CurrentActiveWindow != null) CurrentActiveWindow.MainText.text = string.Empty;
+            if(CurrentActiveWindow != null) _Text = CurrentActiveWindow.ConvText;
             //バックログに流し込み
             if(CurrentActiveWindow != null) Singleton<BackLogManager>.Ins.AddLog(CurrentActiveWindow.ConvName, CurrentActiveWindow.ConvText, name, true);  //検閲処理した後の文字列を送る
 
