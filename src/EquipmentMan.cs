@@ -289,7 +289,8 @@ public class EquipmentMan : MonoBehaviour
 			if (JointTransform.FindChild(itemData.Key) != null)
 				continue;
 			
-			var go = Instantiate(AB.AssetBundleManager.LoadAsset("Prefabs/goods/" + itemData.Key)) as GameObject;
+			var goods = AB.AssetBundleManager.LoadAsset("Prefabs/goods/" + itemData.Key);
+			var go = goods == null ? null : Instantiate(goods) as GameObject;
 			if (go == null)
 			{
 				Debug.LogWarning("オブジェクト生成に失敗しました。 " + "Prefabs/goods/" + itemData.Key);
