@@ -40,7 +40,8 @@ public class test_Creater : MonoBehaviour
     {
         Debug.Log("リソース生成");
         GameObject instance = null;
-        instance = Instantiate(AB.AssetBundleManager.LoadAsset(PrefabPath)) as GameObject;
+        var prefab = AB.AssetBundleManager.LoadAsset(PrefabPath);
+        instance = prefab == null ? null : Instantiate(prefab) as GameObject;
         if(instance == null)
         {
             Debug.Log("生成に失敗(リソース生成):Null扱い");
