@@ -205,8 +205,8 @@ public class AdventureEventMan : Singleton<AdventureEventMan>
         if (!isScenarioEventType && tableID.Substring(5,1) == "9")
         {
             int ssNum = Singleton<MainSystem>.Ins.CharacterNoNow + 1;
-            // With character 0 and prefix "AdventureEvent1_", ID "ab0009x" gives the file
-            // "AdventureEvent1_ss1_S" and the start ID "09x000".
+            // With character 0 and prefix "AdventureEvent1_", ID "su1_9945" gives the file
+            // "AdventureEvent1_ss1_S" and the start ID "945000".
             file += "ss" + ssNum + "_S";
             id = tableID.Substring(5) + "000";
         }
