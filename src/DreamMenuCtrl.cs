@@ -366,7 +366,7 @@ public class DreamMenuCtrl : UIMonoBehaviour
         string itemID01 = string.Empty;
         // The adventure row is taken counting back from the end of the table: with 10 rows, row 3
         // is read.
-        int listNum = (int)Singleton<AdventureMan>.Ins.TableDataList.Count - 7;
+        int listNum = Singleton<AdventureMan>.Ins.TableDataList.Count - 7;
         foreach (AdventureMan.AdventureTableData item in Singleton<AdventureMan>.Ins.TableDataList[listNum])
         {
             if (item.GetTermPlayerFlag == Singleton<DreamMan>.Ins.NowStageData.ClearItemID[0])
