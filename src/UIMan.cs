@@ -141,7 +141,8 @@ public class UIMan : Singleton<UIMan>
 
         List<ScenarioMan.ScenarioTableData> dataList = new List<ScenarioMan.ScenarioTableData>();
         // dataList gets one entry per id that matches a scenario table row. An id with no row is
-        // skipped, so dataList can be shorter than areaArray; rows are therefore looked up by id below.
+        // skipped, so dataList can be shorter than areaArray; rows are therefore looked up by id
+        // below.
         AddDataList( ref dataList, idArray );
 
         bool isExist = false;
