@@ -303,42 +303,42 @@ public class VisitMan : Singleton<VisitMan>
 		}
 		CurrentTableData = Singleton<VisitTableMan>.Ins.GetTableData(Singleton<VisitTableMan>.Ins.NowRequestID);
 		string mainID = CurrentTableData.MainID;
-		string text = string.Empty;
+		string fileType = string.Empty;
 		// A Type not listed here leaves the infix empty, which gives a path such as
 		// "VisitEvent1__" followed by the main ID.
 		switch (CurrentTableData.Type)
 		{
 		case VisitTableMan.Type.Scenario:
-			text = "ep";
+			fileType = "ep";
 			break;
 		case VisitTableMan.Type.Ending:
-			text = "ed";
+			fileType = "ed";
 			break;
 		case VisitTableMan.Type.Monitor:
-			text = "sp";
+			fileType = "sp";
 			break;
 		case VisitTableMan.Type.DL:
-			text = "dl";
+			fileType = "dl";
 			break;
 		}
 		// The character number is zero-based but the file names are one-based. For example,
 		// CharacterNoNow 0 with a Scenario of MainID "01" opens "Data/05Visit/VisitEvent1_ep_01".
-		int num = Singleton<MainSystem>.Ins.CharacterNoNow + 1;
-		using (StreamReader streamReader = new StreamReader(TextAssetUtility.OpenStream("Data/05Visit/VisitEvent" + num + "_" + text + "_" + mainID)))
+		int fileNo = Singleton<MainSystem>.Ins.CharacterNoNow + 1;
+		using (StreamReader streamReader = new StreamReader(TextAssetUtility.OpenStream("Data/05Visit/VisitEvent" + fileNo + "_" + fileType + "_" + mainID)))
 		{
 			while (!streamReader.EndOfStream)
 			{
-				string text2 = streamReader.ReadLine();
+				string line = streamReader.ReadLine();
 				// Rows are split on every comma with no quoting, so a cell (dialogue text
 				// included) cannot contain a comma. A row with fewer columns than the reads below
 				// throws IndexOutOfRangeException, and that stops the whole load.
-				string[] array = text2.Split(',');
-				int num2 = 0;
+				string[] values = line.Split(',');
+				int idx = 0;
 				VisitCommandData item = default(VisitCommandData);
-				item.ID = array[num2++];
-				item.SpeakerName = array[num2++];
-				item.Text = array[num2++];
-				if (array[num2++] == "ON")
+				item.ID = values[idx++];
+				item.SpeakerName = values[idx++];
+				item.Text = values[idx++];
+				if (values[idx++] == "ON")
 				{
 					item.IsTextDisp = true;
 				}
@@ -346,8 +346,7 @@ public class VisitMan : Singleton<VisitMan>
 				{
 					item.IsTextDisp = false;
 				}
-				string text3;
-				switch (text3 = array[num2++])
+				switch (values[idx++])
 				{
 				case "彼モーション":
 					item.Command = EventCommand.Motion;
@@ -431,51 +430,51 @@ public class VisitMan : Singleton<VisitMan>
 				// These two columns are skipped. The column order in the data file must match this
 				// read sequence exactly, so adding or removing a column means changing every later
 				// index.
-				num2++;
-				num2++;
-				item.BodyMotID = array[num2++];
-				item.BodyTexBaseID = array[num2++];
-				item.BodyTexSecondID = array[num2++];
+				idx++;
+				idx++;
+				item.BodyMotID = values[idx++];
+				item.BodyTexBaseID = values[idx++];
+				item.BodyTexSecondID = values[idx++];
 				// There are exactly 11 timing columns. An empty cell becomes -1, which marks that
 				// slot as unset, so a real timing of -1 cannot be told apart from an empty cell.
 				item.BodyTexBlendTiming = new float[11];
 				for (int i = 0; i < item.BodyTexBlendTiming.Length; i++)
 				{
-					if (!StringExtensions.HasValue(array[num2]) || array[num2].Length == 0)
+					if (!StringExtensions.HasValue(values[idx]) || values[idx].Length == 0)
 					{
 						item.BodyTexBlendTiming[i] = -1f;
 					}
 					else
 					{
-						item.BodyTexBlendTiming[i] = Utility.ParseFloat(array[num2]);
+						item.BodyTexBlendTiming[i] = Utility.ParseFloat(values[idx]);
 					}
-					num2++;
+					idx++;
 				}
 				// One column between the body block and the face block is skipped.
-				num2++;
-				item.FaceMotID = array[num2++];
-				item.FaceTexBaseID = array[num2++];
-				item.FaceTexSecondID = array[num2++];
+				idx++;
+				item.FaceMotID = values[idx++];
+				item.FaceTexBaseID = values[idx++];
+				item.FaceTexSecondID = values[idx++];
 				item.FaceTexBlendTiming = new float[11];
 				for (int j = 0; j < item.FaceTexBlendTiming.Length; j++)
 				{
-					if (!StringExtensions.HasValue(array[num2]) || array[num2].Length == 0)
+					if (!StringExtensions.HasValue(values[idx]) || values[idx].Length == 0)
 					{
 						item.FaceTexBlendTiming[j] = -1f;
 					}
 					else
 					{
-						item.FaceTexBlendTiming[j] = Utility.ParseFloat(array[num2]);
+						item.FaceTexBlendTiming[j] = Utility.ParseFloat(values[idx]);
 					}
-					num2++;
+					idx++;
 				}
-				item.FaceEyeTexID = array[num2++];
-				item.FaceEyeAnimeNum = array[num2++];
+				item.FaceEyeTexID = values[idx++];
+				item.FaceEyeAnimeNum = values[idx++];
 				// One column after the eye settings is skipped before the lip columns.
-				num2++;
-				item.LipMotSetID = array[num2++];
-				item.LipMotVowel = array[num2++];
-				if (array[num2++] == "ON")
+				idx++;
+				item.LipMotSetID = values[idx++];
+				item.LipMotVowel = values[idx++];
+				if (values[idx++] == "ON")
 				{
 					item.VoiceIsOnPart = true;
 				}
@@ -486,10 +485,10 @@ public class VisitMan : Singleton<VisitMan>
 				item.VoiceIDs = new string[5];
 				for (int k = 0; k < 5; k++)
 				{
-					item.VoiceIDs[k] = array[num2++];
+					item.VoiceIDs[k] = values[idx++];
 				}
 				// Only "×" turns the outline off. An empty cell or any other value leaves it on.
-				if (array[num2++] == "×")
+				if (values[idx++] == "×")
 				{
 					item.IsOnRimOutline = false;
 				}
@@ -497,11 +496,10 @@ public class VisitMan : Singleton<VisitMan>
 				{
 					item.IsOnRimOutline = true;
 				}
-				item.PartsID = array[num2++];
-				string text4;
+				item.PartsID = values[idx++];
 				// This switch has no default case, so an unknown value leaves the field at
 				// ModelDispCommand.On, the enum's zero value, not at None.
-				switch (text4 = array[num2++])
+				switch (values[idx++])
 				{
 				case "":
 					item.PartsDispCommand = ModelDispCommand.None;
@@ -513,21 +511,20 @@ public class VisitMan : Singleton<VisitMan>
 					item.PartsDispCommand = ModelDispCommand.Off;
 					break;
 				}
-				item.IsCanMotSkip = parseBoolDefaultTrue(array[num2++]);
-				// The index has already moved past this cell, so the parse reads num2 - 1. An
+				item.IsCanMotSkip = parseBoolDefaultTrue(values[idx++]);
+				// The index has already moved past this cell, so the parse reads idx - 1. An
 				// empty cell gives -1 as the unset value.
-				if (StringExtensions.HasValue(array[num2++]))
+				if (StringExtensions.HasValue(values[idx++]))
 				{
-					item.MotSkipInterp = Utility.ParseFloat(array[num2 - 1]);
+					item.MotSkipInterp = Utility.ParseFloat(values[idx - 1]);
 				}
 				else
 				{
 					item.MotSkipInterp = -1f;
 				}
-				string text5;
 				// With no default case, an unrecognised end term stays at Blank, the enum's zero
 				// value, the same as an empty cell.
-				switch (text5 = array[num2++])
+				switch (values[idx++])
 				{
 				case "":
 					item.EndTermCommand = CommandEndTerm.Blank;
@@ -554,11 +551,10 @@ public class VisitMan : Singleton<VisitMan>
 					item.EndTermCommand = CommandEndTerm.NoSkipMotionEnd;
 					break;
 				}
-				item.BranchDirectID = array[num2++];
+				item.BranchDirectID = values[idx++];
 				// The column after the direct branch ID is skipped.
-				num2++;
-				string text6;
-				switch (text6 = array[num2++])
+				idx++;
+				switch (values[idx++])
 				{
 				case "":
 					item.Branch3Kan = MainSystem.Persona3Kan.None;
@@ -576,8 +572,7 @@ public class VisitMan : Singleton<VisitMan>
 					item.Branch3Kan = MainSystem.Persona3Kan.None;
 					break;
 				}
-				string text7;
-				switch (text7 = array[num2++])
+				switch (values[idx++])
 				{
 				case "":
 					item.BranchAction = MainSystem.PersonaAction.None;
@@ -596,10 +591,9 @@ public class VisitMan : Singleton<VisitMan>
 					break;
 				}
 				// The column before the player flag ID is skipped.
-				num2++;
-				item.BranchPlayerFlagID = array[num2++];
-				string text8;
-				switch (text8 = array[num2++])
+				idx++;
+				item.BranchPlayerFlagID = values[idx++];
+				switch (values[idx++])
 				{
 				case "":
 					item.Branch2Kou = MainSystem.Persona2Kou.None;
@@ -611,8 +605,7 @@ public class VisitMan : Singleton<VisitMan>
 					item.Branch2Kou = MainSystem.Persona2Kou.Introvert;
 					break;
 				}
-				string text9;
-				switch (text9 = array[num2++])
+				switch (values[idx++])
 				{
 				case "":
 					item.BranchJung = MainSystem.PersonaJung.None;
@@ -639,11 +632,10 @@ public class VisitMan : Singleton<VisitMan>
 				item.BranchPassedID = new string[2];
 				for (int l = 0; l < 2; l++)
 				{
-					item.BranchPassedID[l] = array[num2++];
+					item.BranchPassedID[l] = values[idx++];
 				}
-				item.BranchMonitorID = array[num2++];
-				string text10;
-				switch (text10 = array[num2++])
+				item.BranchMonitorID = values[idx++];
+				switch (values[idx++])
 				{
 				case "A":
 					item.BranchEndingPoint = MainSystem.EndingPoint.A;
@@ -660,21 +652,20 @@ public class VisitMan : Singleton<VisitMan>
 				}
 				// Any non-empty cell marks the extend-charge condition as present. Only "ON" makes
 				// it true, so "OFF" or any other text gives present but false.
-				string text11 = array[num2++];
-				if (StringExtensions.HasValue(text11))
+				string extendCharge = values[idx++];
+				if (StringExtensions.HasValue(extendCharge))
 				{
 					item.BranchIsExtendChargeInput = true;
-					item.BranchIsExtendCharge = ParseExtendCharge(text11);
+					item.BranchIsExtendCharge = ParseExtendCharge(extendCharge);
 				}
 				else
 				{
 					item.BranchIsExtendChargeInput = false;
 				}
-				item.BranchSPTerm = array[num2++];
-				item.TargetBranchID = array[num2++];
-				item.TargetJunctionID = array[num2++];
-				string text12;
-				switch (text12 = array[num2++])
+				item.BranchSPTerm = values[idx++];
+				item.TargetBranchID = values[idx++];
+				item.TargetJunctionID = values[idx++];
+				switch (values[idx++])
 				{
 				case "":
 					item.Accumu3Kan = MainSystem.Persona3Kan.None;
@@ -697,8 +688,7 @@ public class VisitMan : Singleton<VisitMan>
 					item.Accumu3Kan = MainSystem.Persona3Kan.None;
 					break;
 				}
-				string text13;
-				switch (text13 = array[num2++])
+				switch (values[idx++])
 				{
 				case "":
 					item.AccumuAction = MainSystem.PersonaAction.None;
@@ -716,9 +706,8 @@ public class VisitMan : Singleton<VisitMan>
 					item.AccumuAction = MainSystem.PersonaAction.NoProvoking;
 					break;
 				}
-				item.AccumuPlayerFlagID = array[num2++];
-				string text14;
-				switch (text14 = array[num2++])
+				item.AccumuPlayerFlagID = values[idx++];
+				switch (values[idx++])
 				{
 				case "A":
 					item.AccumuEndingPoint = MainSystem.EndingPoint.A;
@@ -733,8 +722,7 @@ public class VisitMan : Singleton<VisitMan>
 					item.AccumuEndingPoint = MainSystem.EndingPoint.None;
 					break;
 				}
-				string text15;
-				switch (text15 = array[num2++])
+				switch (values[idx++])
 				{
 				case "":
 					item.Accumu2Type = MainSystem.Persona2Type.None;
@@ -746,8 +734,7 @@ public class VisitMan : Singleton<VisitMan>
 					item.Accumu2Type = MainSystem.Persona2Type.Romance;
 					break;
 				}
-				string text16;
-				switch (text16 = array[num2++])
+				switch (values[idx++])
 				{
 				case "":
 					item.Accumu2Kou = MainSystem.Persona2Kou.None;
@@ -761,10 +748,9 @@ public class VisitMan : Singleton<VisitMan>
 				}
 				// This is always false after loading, whatever the SubInputType column holds.
 				item.IsCanSubInput = false;
-				string text17;
 				// With no default case, an unrecognised value stays at Both, the enum's zero
 				// value.
-				switch (text17 = array[num2++])
+				switch (values[idx++])
 				{
 				case "×":
 					item.SubInputType = SubInputType.None;
@@ -778,9 +764,8 @@ public class VisitMan : Singleton<VisitMan>
 				}
 				// The camera name is read from the same cell as the camera type, before the index
 				// advances. A cell such as "A" therefore sets both the name and CameraType.A.
-				item.CameraName = array[num2];
-				string text18;
-				switch (text18 = array[num2++])
+				item.CameraName = values[idx];
+				switch (values[idx++])
 				{
 				default:
 					item.CameraType = CameraType.None;
@@ -792,11 +777,10 @@ public class VisitMan : Singleton<VisitMan>
 					item.CameraType = CameraType.B;
 					break;
 				}
-				item.SEID = Utility.ParseInt(array[num2++]);
-				item.BGMID = Utility.ParseInt(array[num2++]);
-				item.UIID = array[num2++];
-				string text19;
-				switch (text19 = array[num2++])
+				item.SEID = Utility.ParseInt(values[idx++]);
+				item.BGMID = Utility.ParseInt(values[idx++]);
+				item.UIID = values[idx++];
+				switch (values[idx++])
 				{
 				default:
 					item.DASuccessUIType = DASuccessUIType.None;
@@ -805,14 +789,14 @@ public class VisitMan : Singleton<VisitMan>
 					item.DASuccessUIType = DASuccessUIType.Success;
 					break;
 				}
-				item.EventImageID = array[num2++];
-				item.EffectType = array[num2++];
-				item.EffectLoopNum = Utility.ParseInt(array[num2++]);
+				item.EventImageID = values[idx++];
+				item.EffectType = values[idx++];
+				item.EffectLoopNum = Utility.ParseInt(values[idx++]);
 				// An empty cell gives -1 as the unset value.
-				string text20 = array[num2++];
-				if (StringExtensions.HasValue(text20))
+				string genericTime = values[idx++];
+				if (StringExtensions.HasValue(genericTime))
 				{
-					item.GenericTime = text20.ToFloat();
+					item.GenericTime = genericTime.ToFloat();
 				}
 				else
 				{
