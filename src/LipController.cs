@@ -88,15 +88,15 @@ public class LipController : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
+		bool isSkipChar = false;
 		string vowel = Vowel;
 		// Punctuation, line breaks and small kana produce no separate mouth shape and do not
 		// advance the counter.
 		if (vowel != null && ((vowel == string.Empty || vowel == "\n" || vowel == "…" || vowel == "。" || vowel == "、" || vowel == "？" || vowel == "！" || vowel == "?" || vowel == "!") || (vowel == "ぁ" || vowel == "ぃ" || vowel == "ぅ" || vowel == "ぇ" || vowel == "ぉ" || vowel == "っ" || vowel == "ゃ" || vowel == "ゅ" || vowel == "ょ") || (vowel == "ァ" || vowel == "ィ" || vowel == "ゥ" || vowel == "ェ" || vowel == "ォ" || vowel == "ッ" || vowel == "ャ" || vowel == "ュ" || vowel == "ョ")))
 		{
-			flag = true;
+			isSkipChar = true;
 		}
-		if (flag)
+		if (isSkipChar)
 		{
 			return;
 		}
@@ -106,7 +106,7 @@ public class LipController : MonoBehaviour
 		{
 			return;
 		}
-		float num = Manual_SkipLipHokanPercent * 0.01f;
+		float blendTime = Manual_SkipLipHokanPercent * 0.01f;
 		AnimatorStateInfo currentAnimatorStateInfo = _Animator.FaceAnimator.GetCurrentAnimatorStateInfo(3);
 		_FirstMotionSet = false;
 		// When the previous mouth clip has finished the new one snaps in with no blend.
@@ -117,7 +117,7 @@ public class LipController : MonoBehaviour
 		if (_FirstMotionSet)
 		{
 			_FirstMotionSet = false;
-			num = 0f;
+			blendTime = 0f;
 		}
 		if (LipSyncPattern.Length <= 0)
 		{
@@ -127,8 +127,8 @@ public class LipController : MonoBehaviour
 		// 3 the order is 1, 2, 0.
 		LipSyncIndex = ++LipSyncIndex % LipSyncPattern.Length;
 		string face = StringExtensions.HasValue(LipSyncMotID) ? LipSyncMotID : "l00";
-		string text = getMotionName(1, face, LipSyncPattern[LipSyncIndex].ToString());
-		_Animator.CrossFade(text, num, 3);
+		string motionName = getMotionName(1, face, LipSyncPattern[LipSyncIndex].ToString());
+		_Animator.CrossFade(motionName, blendTime, 3);
 	}
 
 	private int CovertVowelString(string vowel)
