@@ -173,12 +173,12 @@ public class InputManager : Singleton<InputManager>
 			return;
 		}
 		_Data = new InputData[3];
-		int num = 0;
-		while (num < _Data.Length)
+		int i = 0;
+		while (i < _Data.Length)
 		{
-			_Data[num] = new InputData();
-			_Data[num].Index = num;
-			num++;
+			_Data[i] = new InputData();
+			_Data[i].Index = i;
+			i++;
 		}
 	}
 
@@ -206,12 +206,12 @@ public class InputManager : Singleton<InputManager>
 
 		// Captured before updating so a change of gesture on button 0 this frame can be detected.
 		InputType type = _Data[0].Type;
-		int num = 0;
+		int i = 0;
 		InputData[] data = _Data;
-		while (num < data.Length)
+		while (i < data.Length)
 		{
-			data[num].Update();
-			num++;
+			data[i].Update();
+			i++;
 		}
 
 		// With no gesture active, only a new non-None gesture on button 0 fires an event, so each
@@ -235,18 +235,18 @@ public class InputManager : Singleton<InputManager>
 			}
 			else
 			{
-				bool flag = false;
+				bool isAnyDown = false;
 				data = _Data;
 				foreach (InputData inputData in data)
 				{
 					if (inputData.Down)
 					{
-						flag = true;
+						isAnyDown = true;
 					}
 				}
 
 				// The current gesture clears only when every button is released.
-				if (!flag)
+				if (!isAnyDown)
 				{
 					Type = InputType.None;
 				}
