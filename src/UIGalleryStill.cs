@@ -112,18 +112,18 @@ public class UIGalleryStill : UIMonoBehaviour
     {
         RectTransform rectTransform = base.transform.FindChild("StillList/Panel").GetComponent<RectTransform>();
         Rect rect = base.transform.FindChild("StillList").GetComponent<RectTransform>().rect;
-        float num = 0f;
-        foreach (object current in rectTransform.transform)
+        float totalHeight = 0f;
+        foreach (object child in rectTransform.transform)
         {
-            RectTransform rectTransform2 = current as RectTransform;
-            if (!(rectTransform2 == null))
+            RectTransform childRect = child as RectTransform;
+            if (!(childRect == null))
             {
-                num += rectTransform2.sizeDelta.y;
+                totalHeight += childRect.sizeDelta.y;
             }
         }
         Vector2 sizeDelta = rectTransform.sizeDelta;
         // Child heights of 800 and 600 in a 500-high view give a sizeDelta.y of 900.
-        sizeDelta.y = num - rect.height;
+        sizeDelta.y = totalHeight - rect.height;
         rectTransform.sizeDelta = sizeDelta;
     }
 }
