@@ -288,9 +288,9 @@ public class VisitMan : Singleton<VisitMan>
 	/// </summary>
 	public void GetLog(int index, ref string name, ref string text)
 	{
-		int num = LogList[index];
-		name = CommandList[num].SpeakerName;
-		text = CommandList[num].Text;
+		int commandIndex = LogList[index];
+		name = CommandList[commandIndex].SpeakerName;
+		text = CommandList[commandIndex].Text;
 	}
 
 	private void EventLoad()
