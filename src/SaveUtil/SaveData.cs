@@ -199,9 +199,11 @@ namespace SaveUtil
 			int bit = (idx * COUNT_BIT) % MAX_BIT;
 			// Example with 4 bits: idx 9 gives offset 36, so element 1, bit 4.
 			int arrayOffset = (idx * COUNT_BIT) / MAX_BIT;
+			// A counter that crosses bit 31 has its upper rest bits at the bottom of the next element.
+			int rest = bit + COUNT_BIT - MAX_BIT;
 
 			// 要素がなければ補填する
-			while (arrayOffset >= CountList.Count)
+			while (arrayOffset + (rest > 0 ? 1 : 0) >= CountList.Count)
 			{
 				// New elements start at 0, so unset counters read as 0.
 				CountList.Add(0);
@@ -217,14 +219,8 @@ namespace SaveUtil
 			int addData = value << bit;
 			oneData |= addData;
 			CountList[arrayOffset] = oneData;
-			// A counter that crosses bit 31 keeps its upper bits at the bottom of the next element.
-			int rest = bit + COUNT_BIT - MAX_BIT;
 			if (rest > 0)
 			{
-				while (arrayOffset + 1 >= CountList.Count)
-				{
-					CountList.Add(0);
-				}
 				int shift = COUNT_BIT - rest;
 				int highMask = MAX_COUNT >> shift;
 				CountList[arrayOffset + 1] = (CountList[arrayOffset + 1] & ~highMask) | ((value >> shift) & highMask);
@@ -238,9 +234,11 @@ namespace SaveUtil
 			// フラグの位置を計算する
 			int bit = (idx * COUNT_BIT) % MAX_BIT;
 			int arrayOffset = (idx * COUNT_BIT) / MAX_BIT;
+			// A counter that crosses bit 31 has its upper rest bits at the bottom of the next element.
+			int rest = bit + COUNT_BIT - MAX_BIT;
 
 			// 要素がなければ補填する
-			while (arrayOffset >= CountList.Count)
+			while (arrayOffset + (rest > 0 ? 1 : 0) >= CountList.Count)
 			{
 				CountList.Add(0);
 			}
@@ -249,14 +247,8 @@ namespace SaveUtil
 			int oneData = CountList[arrayOffset];
 			// The mask drops both higher counters and sign bits carried in by the shift.
 			int result = (oneData >> bit) & MAX_COUNT;
-			// A counter that crosses bit 31 takes its upper bits from the next element.
-			int rest = bit + COUNT_BIT - MAX_BIT;
 			if (rest > 0)
 			{
-				while (arrayOffset + 1 >= CountList.Count)
-				{
-					CountList.Add(0);
-				}
 				int shift = COUNT_BIT - rest;
 				result = (result & (MAX_COUNT >> rest)) | ((CountList[arrayOffset + 1] & (MAX_COUNT >> shift)) << shift);
 			}
