@@ -114,11 +114,9 @@ public class GUIPalm : MonoBehaviour
 
         for ( int i = 0 ; i < value.Length ; i++ )
         {
-            // Writes colour markup into the caller's array, so repeated frames keep wrapping the
-            // same entry.
-            if ( value[i] )
-                text[i] = text[i].Yellow();
-            temp[i] = GUILayout.Toggle( value[i] , text[i],gs, GUILayout.Width( Rate( width ) ) , GUILayout.Height( Rate( height ) ) );
+            // The checked entry is drawn yellow; the caller's labels are left as they are.
+            string label = value[i] ? text[i].Yellow() : text[i];
+            temp[i] = GUILayout.Toggle( value[i] , label,gs, GUILayout.Width( Rate( width ) ) , GUILayout.Height( Rate( height ) ) );
         }
 
         //それぞれのSelect判定
@@ -128,7 +126,7 @@ public class GUIPalm : MonoBehaviour
         for (int i = 0; i < value.Length;i++ )
         {
             // Was on and now off: the user cleared this box.
-            if ( value[i] && temp[i] )
+            if ( value[i] && !temp[i] )
                 temp_B = i;
            
             // Was off and now on: the user selected this box; this wins.
@@ -167,9 +165,8 @@ public class GUIPalm : MonoBehaviour
 
         for ( int i = 0 ; i < value.Length ; i++ )
         {
-            if ( value[i] )
-                text[i] = text[i].Yellow();
-            temp[i] = GUILayout.Toggle( value[i] , text[i] , gs, GUILayout.Width( Rate( width ) ) , GUILayout.Height( Rate( height ) ) );
+            string label = value[i] ? text[i].Yellow() : text[i];
+            temp[i] = GUILayout.Toggle( value[i] , label , gs, GUILayout.Width( Rate( width ) ) , GUILayout.Height( Rate( height ) ) );
         }
 
         GUILayout.EndHorizontal();
@@ -180,7 +177,7 @@ public class GUIPalm : MonoBehaviour
 
         for ( int i = 0 ; i < value.Length ; i++ )
         {
-            if ( value[i] && temp[i] )
+            if ( value[i] && !temp[i] )
                 temp_B = i;
 
             if ( !value[i] && temp[i] )
