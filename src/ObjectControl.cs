@@ -37,9 +37,16 @@ public class ObjectControl : MonoBehaviour
             return;
         }
 
-        // GameObject.Find only returns active objects, so setActiveTrue cannot reach an object
-        // that is currently inactive. A null path or no match does nothing.
-        GameObject obj = UnityEngine.GameObject.Find( path );
+        // GameObject.Find only returns active objects, so it looks up the path's first name
+        // alone (with its leading '/', if any), and Transform.Find, which also finds inactive
+        // children, the rest beneath it. A null path or no match does nothing.
+        int slash = path.IndexOf( '/', path.StartsWith( "/" ) ? 1 : 0 );
+        GameObject obj = UnityEngine.GameObject.Find( slash < 0 ? path : path.Substring( 0, slash ) );
+        if( obj != null && slash >= 0 )
+        {
+            Transform child = obj.transform.Find( path.Substring( slash + 1 ) );
+            obj = child != null ? child.gameObject : null;
+        }
 
         if( obj == null )
         {
