@@ -25,4 +25,23 @@ public class SaveTests : GameTest
         EngineLoop.Reset();
         Assert.True(NewManager().GetSaveData<Save.SystemData>().IsEndUserPolicy);
     }
+
+    [Fact]
+    public void ANameHoldingTheRecordsSeparatorsIsReadBackWhole()
+    {
+        SaveDataManager save = NewManager();
+        save.LoadInGameData();
+        Save.PlayerTag tag = save.GetSaveData<Save.PlayerTag>();
+        tag.LastName = "Smith , Jones";
+        tag.FirstName = "Ann / Jo";
+        save.SetSaveData(tag);
+        save.Save<Save.PlayerTag>();
+
+        EngineLoop.Reset();
+        save = NewManager();
+        save.LoadInGameData();
+        Save.PlayerTag read = save.GetSaveData<Save.PlayerTag>();
+        Assert.Equal("Smith , Jones", read.LastName);
+        Assert.Equal("Ann / Jo", read.FirstName);
+    }
 }

@@ -234,13 +234,13 @@ namespace Preference
 		//文字列に「区切り文字」が含まれていてもデータのやり取りができるようエスケープ
 		protected static string Escape(string s)
 		{
-			return s.Replace(K_V_SEPARATOR,"\\ , ").Replace(PARAM_SEPARATOR,"\\ / ");
+			return s.Replace(K_V_SEPARATOR,"\\,").Replace(PARAM_SEPARATOR,"\\/");
 		}
 		
 		//エスケープされたデータを元に戻す
 		protected static string Capture(string s)
 		{
-			return s.Replace("\\ , ",K_V_SEPARATOR).Replace("\\ / ", PARAM_SEPARATOR);
+			return s.Replace("\\,",K_V_SEPARATOR).Replace("\\/", PARAM_SEPARATOR);
 		}
 
 		//保存データを文字列から変換
