@@ -263,9 +263,9 @@ public class UIDreamGameClearGauge : UIMonoBehaviour
 			});
 		var end = new Action<State>(next =>
 			{
-				// Partial progress is folded into _value only when the next state is Update.
-				// Leaving for Wait or None keeps _value unchanged.
-				if (next == State.Update)
+				// Partial progress is folded into _value when a new target interrupts the tween
+				// (next state Wait). Leaving for None keeps _value, already set to the target.
+				if (next == State.Wait)
 				{
 					var num = _timer.ClampTimeRate;
 					num = _animCurve.Evaluate(num);

@@ -40,10 +40,14 @@ public class DreamTests : GameTest
         Play.Tap(Ui + "SelectItemPanel/Button", 2);
         Play.Tap(Ui + "EnterButton", 3);
         string gauge = Ui + "DreamGauge/Handle Slide Area/Handle/Icon/Text";
+        int shown = 0;
         for (int i = 0; i < 10 && Play.Text(gauge) != "100"; i++)
         {
             Transform near = Object.FindObjectsOfType<SphereCollider>().First(c => c.name == "NearHitCollider").transform;
-            Play.Tap(PathOf(near), 2);
+            // The first hits land while the gauge is still filling: it goes on from where it stands.
+            Play.Tap(PathOf(near), i == 0 ? 0.8f : i == 1 ? 0.6f : 2);
+            Assert.True(int.Parse(Play.Text(gauge)) >= shown);
+            shown = int.Parse(Play.Text(gauge));
         }
         Assert.Equal("100", Play.Text(gauge));
         Play.Wait(3);
