@@ -211,6 +211,9 @@ public class MonitoringSystem : SingletonExcel<MonitoringSystem>, ISceneEventHan
             Deque.push_front(generalMotionSetTask, CurrentMotionSetID);
         }
         CurrentMotionSetID = kmsid;
+        // The new set's own row (tweets and topics) is taken. The progress index stays on the
+        // interrupted set's row, from which the table walk goes on.
+        SetCurrentMotionManageTable(GetMotionIndex(kmsid, currentActionType), currentActionType);
     }
     #endregion モーションセットテーブル操作
 
