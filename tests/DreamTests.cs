@@ -46,8 +46,9 @@ public class DreamTests : GameTest
             Transform near = Object.FindObjectsOfType<SphereCollider>().First(c => c.name == "NearHitCollider").transform;
             // The first hits land while the gauge is still filling: it goes on from where it stands.
             Play.Tap(PathOf(near), i == 0 ? 0.8f : i == 1 ? 0.6f : 2);
-            Assert.True(int.Parse(Play.Text(gauge)) >= shown);
-            shown = int.Parse(Play.Text(gauge));
+            int now = int.Parse(Play.Text(gauge));
+            Assert.True(now >= shown);
+            shown = now;
         }
         Assert.Equal("100", Play.Text(gauge));
         Play.Wait(3);
